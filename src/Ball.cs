@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public class Ball : MonoBehaviour
 {
@@ -36,6 +37,7 @@ public class Ball : MonoBehaviour
     float               m_NoContactTime = 0.0f;
 
     float               screenshot_process_sec;
+    const float         ScreenShotWaitSec = 0.5f;
 
     List<bool>          m_JumpCheck = new List<bool>();
 
@@ -139,6 +141,18 @@ public class Ball : MonoBehaviour
 
 	void Update()
     {
+        // In screenshot mode the stage is captured after a short wait and then unloads itself, so
+        // AutoScreenShot goes on to the next stage.
+        if( UserData.developStageScreenShotMode && screenshot_process_sec < ScreenShotWaitSec )
+        {
+            screenshot_process_sec += Time.deltaTime;
+            if( screenshot_process_sec >= ScreenShotWaitSec )
+            {
+                ScreenCapture.CaptureScreenshot( gameObject.scene.name + ".png" );
+                SceneManager.UnloadSceneAsync( gameObject.scene );
+            }
+        }
+
         if( isAlive )
         {
             UpdateImageDirection();
@@ -333,10 +347,9 @@ public class Ball : MonoBehaviour
 
     public void SetDefaultParent()
     {
-        // isConnectingParentParts is never cleared, so after the first attach every call reparents
-        // to STAGE_SET.
         if( !isConnectingParentParts ) { return; }
 
+        isConnectingParentParts = false;
         m_BallRoot.transform.SetParent( m_DefaultParent.transform );
     }
 
@@ -564,10 +577,9 @@ public class Ball : MonoBehaviour
         var a_scrPos = Camera.main.WorldToScreenPoint(a);
         var b_scrPos = Camera.main.WorldToScreenPoint(b);
 
-        // The bounds are plus and minus half the screen width, but WorldToScreenPoint returns 0 to
-        // Screen.width, so the left check never fires for on-screen positions.
-        var lweight = -Screen.width * 0.5f;
-        var rweight = Screen.width * 0.5f;
+        // The walls are the screen edges, 0 and Screen.width, in WorldToScreenPoint's units.
+        var lweight = 0.0f;
+        var rweight = (float)Screen.width;
         
         if ( a_scrPos.x < lweight)
         {

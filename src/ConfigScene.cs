@@ -166,6 +166,8 @@ public class ConfigScene : MonoBehaviour
 		Sound.player.Play("click1");
 
 		Sound.player.SetMute(isMute);
+		UserData.savedata.isMute = isMute;
+		SingletonMono<UserData>.I().Save();
 
 		if (!isMute)
 		{
@@ -229,6 +231,17 @@ public class ConfigScene : MonoBehaviour
 
 	public void OnRestore()
 	{
+		Sound.player.Play("click1");
+
+		PlatformDialog.SetButtonLabel(TextData.AskRestore_Yes, TextData.AskRestore_No);
+		PlatformDialog.Show(TextData.AskRestore, PlatformDialog.Type.OKCancel, () =>
+		{
+			// StateRestore's dialog turns input back on.
+			UISupport.SetCanvasRaycasterEnable(false);
+			m_State.Set(State.Restore);
+		}, () =>
+		{
+		});
 	}
 
 	public void OnTokusyohou()

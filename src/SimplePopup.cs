@@ -133,9 +133,8 @@ public class SimplePopup : MonoBehaviour
 				// with no division by zero. At 0.34 s and 60 fps each frame adds about 0.049
 				// alpha.
 				m_CurrAlpha += (m_FadeSec > 0.0f) ? Time.deltaTime/m_FadeSec : 1.0f;
-				// The state only advances once alpha goes past 1. Landing exactly on 1.0 leaves
-				// step 0 with no further change, and the popup never reaches the click-wait step.
-				if( 1.0f < m_CurrAlpha )
+				// The state advances once alpha reaches 1.
+				if( 1.0f <= m_CurrAlpha )
 				{
 					m_CurrAlpha = 1.0f;
 
@@ -156,11 +155,10 @@ public class SimplePopup : MonoBehaviour
 //--- NoButton
 
 		case 1: //OK!　クリック待機
-			// Any click anywhere ends a popup that has no buttons. It always reports No here, even
-			// though the step is labelled OK.
+			// Any click anywhere ends a popup that has no buttons, and answers Ok.
 			if( Input.GetMouseButtonDown(0) )	//画面押したら終了
 			{
-				m_Ans = SimplePopup.Answer.No;
+				m_Ans = SimplePopup.Answer.Ok;
 				Callback( m_Ans );
 				m_State.Step = 3;
 			}
@@ -225,9 +223,8 @@ public class SimplePopup : MonoBehaviour
 	}
 	public void Close()
 	{
-		// Close is ignored while the popup is opening or waiting for an answer. It only takes
-		// effect in the other states.
-		if (m_State.Is(State.Open))
+		// Close is ignored only when the popup is already closed or closing.
+		if (m_State.Is(State.Nop) || m_State.Is(State.Close))
         {
 			return;
         }

@@ -23,6 +23,7 @@ public class Sound : SingletonMono<Sound> {
         // 20 is passed to SoundPlayer as a constructor argument. Sound.player stays null until
         // this Start has run, so callers in an earlier Start get null.
         sound = new SoundPlayer(this.gameObject, 20);
+        sound.SetMute(UserData.savedata.isMute);
 
         player.Load( "Sound" );
     }

@@ -71,9 +71,8 @@ public class StageIcon : MonoBehaviour {
 			this.stageIndex = 999;
 		}
 
-		// The label is one-based and uses only the last two digits, e.g. index 104 shows 5 and
-		// index 99 shows 100.
-		int setindex = ((index % 100) + 1);
+		// The label is one-based, e.g. index 104 shows 105.
+		int setindex = index + 1;
 
 		// The range decides which digit-image set stays visible; the others are hidden.
 		if(0 <= setindex && setindex < 10) {

@@ -48,12 +48,28 @@ public class StepCount : MonoBehaviour {
 		if(CheckChanged()){
 			step = SingletonMono<UserData>.I().stage.step;
 			m_CurrentStep.GetComponent<NumImgCtrl>().Set(step);
+			SetCurrentStepColor();
 		}
 		// The previous values are recorded every frame, after the check, so each change triggers
 		// exactly one redraw.
 		prevMiss = SingletonMono<UserData>.I().stage.miss;
 		prevNice = SingletonMono<UserData>.I().stage.nice;
 		prevStep = SingletonMono<UserData>.I().stage.step;
+	}
+
+	/// <summary>
+	/// Miss colour after a miss, nice colour after a nice clear, the step colour otherwise.
+	/// </summary>
+	private void SetCurrentStepColor(){
+		Color color = colorStep;
+		if(SingletonMono<UserData>.I().stage.miss){
+			color = colorMiss;
+		}else if(SingletonMono<UserData>.I().stage.nice){
+			color = colorNice;
+		}
+		foreach(GameObject digit in m_CurrentStep.GetComponent<NumImgCtrl>().m_NumObjects){
+			digit.GetComponent<Image>().color = color;
+		}
 	}
 
 	private bool CheckChanged(){

@@ -113,9 +113,8 @@ public class parts_lift_h : parts_base {
 		}
 		
 		Vector2 pos = Vector2.Lerp(right_pos, left_pos, t);
-		// Sets the local position, while the end points were taken from the world position. These
-		// match only when the parent sits at the origin.
-		transform.SetLocalPosition( pos.x, pos.y, transform.position.z );
+		// Sets the world position, as the end points were taken from it.
+		transform.SetPosition( pos.x, pos.y, transform.position.z );
 		
 		if (t >= 1.0f) {
 			// A pause of zero or less skips the wait state and reverses at once.
@@ -140,7 +139,7 @@ public class parts_lift_h : parts_base {
 		}
 		
 		Vector2 pos = Vector2.Lerp(left_pos, right_pos, t);
-		transform.SetLocalPosition( pos.x, pos.y, transform.position.z );
+		transform.SetPosition( pos.x, pos.y, transform.position.z );
 
 		if (t >= 1.0f) {
 			if (pause_sec_on_right > 0) {

@@ -117,8 +117,7 @@ public class parts_lift_v : parts_base {
 		}
 
 		Vector2 pos = Vector2.Lerp(top_pos, bottom_pos, t);
-		// Unlike the horizontal lift, this sets the world position, which is consistent with how
-		// the end points were taken.
+		// Sets the world position, which is consistent with how the end points were taken.
 		transform.SetPosition( pos.x, pos.y, transform.position.z );
 
 		if (t >= 1.0f) {

@@ -10,12 +10,18 @@ namespace Nex8Tracking {
 			class TrackingInterfaceFactory
 			{
 				/// <summary>
-				/// Always returns the Android implementation. IOSTracking and Stub are never chosen
-				/// here.
+				/// Android gets AndroidTracking, iOS gets IOSTracking, any other platform the Stub.
 				/// </summary>
 				internal static ITracking CreateTrackingInterface()
 				{
-					return new AndroidTracking ();
+					switch (Application.platform) {
+					case RuntimePlatform.Android:
+						return new AndroidTracking ();
+					case RuntimePlatform.IPhonePlayer:
+						return new IOSTracking ();
+					default:
+						return new Stub ();
+					}
 				}
 
 				/// <summary>

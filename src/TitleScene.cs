@@ -263,16 +263,16 @@ public class TitleScene : MonoBehaviour
 				SingletonMono<BannerAdsMgr>.I().Show(BannerAdsMgr.Type.BannerTop);
 				SingletonMono<BannerAdsMgr>.I().Show(BannerAdsMgr.Type.BannerBottom);
 				m_State.Step = (int)Step.Setup_Login;
-				SingletonMono<ElnebexGameCenter>.I().SignIn();
+				SingletonMono<ElnebexGameCenter.ElnebexGameCenter>.I().SignIn();
 				m_ProgressLimit = 80;
 			}
 			break;
 		case Step.Setup_Login:
-			if(SingletonMono<ElnebexGameCenter>.I().isReady || m_State.StepTime>10) {
+			if(SingletonMono<ElnebexGameCenter.ElnebexGameCenter>.I().isReady || m_State.StepTime>10) {
 				// When not signed in, achievement restore is skipped and the ceiling goes straight
 				// to 100.
-				if(SingletonMono<ElnebexGameCenter>.I().isSignin) {
-					SingletonMono<ElnebexGameCenter>.I().LoadAchievement();
+				if(SingletonMono<ElnebexGameCenter.ElnebexGameCenter>.I().isSignin) {
+					SingletonMono<ElnebexGameCenter.ElnebexGameCenter>.I().LoadAchievement();
 					m_State.Step = (int)Step.Setup_RestoreAchieve;
 					m_ProgressLimit = 90;
 				} else {
@@ -282,7 +282,7 @@ public class TitleScene : MonoBehaviour
 			}
 			break;
 		case Step.Setup_RestoreAchieve:
-			if(SingletonMono<ElnebexGameCenter>.I().isLoadedAchievement || m_State.StepTime>10) {
+			if(SingletonMono<ElnebexGameCenter.ElnebexGameCenter>.I().isLoadedAchievement || m_State.StepTime>10) {
 				SingletonMono<AchievementCtrl>.I().Restore();
 				m_State.Step = (int)Step.Setup_WaitProgress;
 				m_ProgressLimit = 100;
@@ -390,8 +390,8 @@ public class TitleScene : MonoBehaviour
 	private void StateToAchievement()
 	{
 		if(m_State.Is1stUpdate()) {
-			if(SingletonMono<ElnebexGameCenter>.I().isSignin) {
-				SingletonMono<ElnebexGameCenter>.I().ShowAchievement();
+			if(SingletonMono<ElnebexGameCenter.ElnebexGameCenter>.I().isSignin) {
+				SingletonMono<ElnebexGameCenter.ElnebexGameCenter>.I().ShowAchievement();
 			} else if(Application.systemLanguage == SystemLanguage.Japanese) {
 				string msg = "GameCenterに接続されていません";
 				PlatformDialog.SetButtonLabel("OK");
@@ -411,7 +411,7 @@ public class TitleScene : MonoBehaviour
 		switch((Step)m_State.Step) {
 		case Step.Achievement_Idle:
 			// Any later frame while signed in returns to the menu once the native view is up.
-			if(SingletonMono<ElnebexGameCenter>.I().isSignin) {
+			if(SingletonMono<ElnebexGameCenter.ElnebexGameCenter>.I().isSignin) {
 				m_State.Set(State.Playable);
 			}
 			break;

@@ -9,6 +9,8 @@ public class UserData : SingletonMono<UserData>
 	/// </summary>
 	public const int MAX_STAGE_NUM	= 500;
 	public const int MAX_AVATAR_NUM	= 100;
+	// The one item id set apart from the ball count; ids 1 to 98 count toward the ball achievements.
+	public const int LARGE_BALL_ID = 99;
 	public const int STAGE_PAGE_ICON_NUM = 120;
 
 	public const int Stage_StageGemCount = 5;
@@ -343,8 +345,8 @@ public class UserData : SingletonMono<UserData>
 	}
 
 	/// <summary>
-	/// Social-action and none prices are skipped; any other price enum's integer value is taken as
-	/// its gem cost.
+	/// Social-action, store-jump and none prices are skipped; any other price enum's integer value is
+	/// taken as its gem cost.
 	/// </summary>
 	public bool ExistsBuyableAvatar(int _gem = -1)
 	{
@@ -364,6 +366,7 @@ public class UserData : SingletonMono<UserData>
 			switch(val.Value.price) {
 			case AvatarInfo.Price.twitterFollow:
 			case AvatarInfo.Price.facebookLike:
+			case AvatarInfo.Price.storeJump:
 			case AvatarInfo.Price.none:
 				break;
 			default:

@@ -353,6 +353,7 @@ namespace UnityEngine
 		internal MonoBehaviour m_Owner;
 		internal IEnumerator m_Routine;
 		internal float m_WakeTime;
+		internal int m_YieldFrame;
 		internal bool m_Done;
 	}
 
@@ -641,13 +642,15 @@ namespace UnityEngine
 				co.m_Done = true;
 				return;
 			}
+			co.m_YieldFrame = Time.frameCount;
 			co.m_WakeTime = co.m_Routine.Current is WaitForSeconds w ? Time.time + w.m_Seconds : Time.time;
 		}
 
 		internal static void RunCoroutines()
 		{
 			foreach(Coroutine co in Coroutines.ToArray()) {
-				if(!co.m_Done && co.m_WakeTime < Time.time + Time.deltaTime * 0.5f) {
+				// A yield resumes on a later frame, once its wait has passed.
+				if(!co.m_Done && co.m_YieldFrame < Time.frameCount && co.m_WakeTime < Time.time + Time.deltaTime * 0.5f) {
 					Step(co);
 				}
 			}

@@ -122,10 +122,7 @@ namespace UnityEngine.UI
 	// The content is anchored at the top left of the view: normalized 0 shows the left / bottom end, 1 the right / top.
 	public class ScrollRect : Behaviour
 	{
-		const float DecelerationRate = 0.135f;
-
 		public RectTransform content { get; set; }
-		public Vector2 velocity { get; set; }
 
 		Vector2 ViewSize {
 			get {
@@ -158,39 +155,6 @@ namespace UnityEngine.UI
 				pos.y = HiddenHeight * (1f - value);
 				content.anchoredPosition = pos;
 			}
-		}
-
-		public void StopMovement() { velocity = new Vector2(0f, 0f); }
-
-		// Inertia as Unity's: the content keeps moving with the velocity, which decays, and stops at either end.
-		internal override void EngineTick(float dt)
-		{
-			if(content == null || (velocity.x == 0f && velocity.y == 0f)) {
-				return;
-			}
-			Vector2 v = velocity;
-			Vector2 pos = content.anchoredPosition;
-			float decay = Mathf.Pow(DecelerationRate, dt);
-			v.x *= decay;
-			v.y *= decay;
-			if(Mathf.Abs(v.x) < 1f) {
-				v.x = 0f;
-			}
-			if(Mathf.Abs(v.y) < 1f) {
-				v.y = 0f;
-			}
-			pos.x += v.x * dt;
-			pos.y += v.y * dt;
-			if(pos.x > 0f || pos.x < -HiddenWidth) {
-				pos.x = Mathf.Clamp(pos.x, -HiddenWidth, 0f);
-				v.x = 0f;
-			}
-			if(pos.y < 0f || pos.y > HiddenHeight) {
-				pos.y = Mathf.Clamp(pos.y, 0f, HiddenHeight);
-				v.y = 0f;
-			}
-			content.anchoredPosition = pos;
-			velocity = v;
 		}
 	}
 

@@ -1,0 +1,13 @@
+public static class ExtendFloat
+{
+	public static float Clamp(float value, float min, float max)
+	{
+		if(value < min) {
+			return min;
+		}
+		if(value > max) {
+			return max;
+		}
+		return value;
+	}
+}

@@ -1,0 +1,28 @@
+namespace Nex8Tracking {
+	namespace Internal {
+		namespace Native {
+			/// <summary>
+			/// The calls a platform implementation takes; JSON arguments are already serialized
+			/// by Tracker.
+			/// </summary>
+			interface ITracking
+			{
+				void InitializeTracker(string sdkKey);
+				void SetTrackingMode(int trackingMode);
+				void OpenedApp();
+				void OptOutTracking();
+				void GetOptOutUrl(System.Action<string> callback);
+				void StartSession();
+				void EndSession();
+				void DisplayedItems(string jsonString);
+				void AddedToShippingCart(string jsonString);
+				void BoughtItems(string jsonString);
+				void RegisteredMember(string jsonString);
+				void LoggedIn(string jsonString);
+				void PageView(string urlScheme);
+				void SearchedItems(string keyWord);
+				void CustomEvent(string eventKey, string jsonString);
+			}
+		}
+	}
+}

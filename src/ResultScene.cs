@@ -200,7 +200,8 @@ public class ResultScene : MonoBehaviour
     internal void SetUserGemNumUI(GameObject ui_root, uint num, bool imm = false)
     {
         GameObject user_gem_ui_root = GetUserGemRoot(ui_root);
-        NumImgCtrl num_img_ctrl = user_gem_ui_root.GetComponentInChildren<NumImgCtrl>();
+        // Inactive objects included: StateMain updates the count while the canvases are still hidden after an ad.
+        NumImgCtrl num_img_ctrl = user_gem_ui_root.GetComponentInChildren<NumImgCtrl>(true);
         num_img_ctrl.Set((int)num, imm);
     }
 

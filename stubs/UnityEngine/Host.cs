@@ -110,6 +110,23 @@ namespace UnityEngine
 		// Presses a Button or Toggle as a tap would, when the tap can reach it; else says why not.
 		public static string Tap(GameObject target)
 		{
+			string reason = TapBlock(target);
+			if(reason != null) {
+				return reason;
+			}
+			Button button = target.GetComponent<Button>();
+			if(button != null) {
+				button.onClick.Invoke();
+			} else {
+				Toggle toggle = target.GetComponent<Toggle>();
+				toggle.isOn = !toggle.isOn;
+			}
+			return null;
+		}
+
+		// Why a tap would not reach the Button or Toggle on target, or null when it would.
+		public static string TapBlock(GameObject target)
+		{
 			if(target == null) {
 				return "not found";
 			}
@@ -128,11 +145,6 @@ namespace UnityEngine
 			GraphicRaycaster raycaster = canvas == null ? null : canvas.GetComponent<GraphicRaycaster>();
 			if(raycaster == null || !raycaster.enabled) {
 				return "input off";
-			}
-			if(button != null) {
-				button.onClick.Invoke();
-			} else {
-				toggle.isOn = !toggle.isOn;
 			}
 			return null;
 		}

@@ -627,7 +627,8 @@ namespace UnityEngine
 					mb.StartCoroutine(routine);
 				}
 			} catch(TargetInvocationException e) {
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				// As in Unity, a script's exception is logged and the frame goes on.
+				Debug.LogError(e.InnerException);
 			}
 		}
 
@@ -638,7 +639,14 @@ namespace UnityEngine
 				co.m_Done = true;
 				return;
 			}
-			if(!co.m_Routine.MoveNext()) {
+			bool more;
+			try {
+				more = co.m_Routine.MoveNext();
+			} catch(Exception e) {
+				Debug.LogError(e);
+				more = false;
+			}
+			if(!more) {
 				co.m_Done = true;
 				return;
 			}

@@ -1,0 +1,305 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Nex8Tracking;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class ShopAndLibraryTests
+{
+	const string Items = "/ShopScene/Canvas/ScrollView/Content/shopitem(Clone)";
+	const string AdsRoot = "/ShopScene/Canvas/ads_to_gem_root";
+
+	static void ToShop(World world)
+	{
+		world.Tap("/TitleScene/Canvas/MainMenu/ShopButton");
+		world.Wait(1f);
+	}
+
+	static void TapItem(World world, int index)
+	{
+		world.Do("scroll " + index);
+		world.Wait(1f);
+		world.Tap(Items + "[" + index + "]");
+	}
+
+	/// <summary>Buying needs the price in gems, then unlocks, equips, spends and saves; an owned avatar is only equipped.</summary>
+	[Fact]
+	public void ShopBuysAndEquipsAvatars()
+	{
+		using(var world = new World()) {
+			world.ToTitleMenu();
+			UserData.savedata.gem = 30;
+			ToShop(world);
+
+			TapItem(world, 4);
+			Assert.Equal(30u, UserData.savedata.gem);
+			Assert.False(UserData.savedata.avatar_unlocked[2]);
+			Assert.Equal(0, UserData.savedata.avatar_id);
+			Assert.True(World.Active(Items + "[4]/scaler/lock"));
+
+			TapItem(world, 3);
+			UserData.SaveData saved = SaveDataMgr.Load<UserData.SaveData>();
+			Assert.Equal(5u, saved.gem);
+			Assert.True(saved.avatar_unlocked[1]);
+			Assert.Equal(1, saved.avatar_id);
+			Assert.False(World.Active(Items + "[3]/scaler/lock"));
+			Assert.True(World.Active(Items + "[3]/scaler/you"));
+			Assert.Equal(5, World.Find("/ShopScene/Canvas/UserGem").GetComponent<NumImgCtrl>().m_AimNumber);
+
+			TapItem(world, 0);
+			saved = SaveDataMgr.Load<UserData.SaveData>();
+			Assert.Equal(0, saved.avatar_id);
+			Assert.Equal(5u, saved.gem);
+			Assert.True(saved.avatar_unlocked[1]);
+			Assert.False(World.Active(Items + "[3]/scaler/you"));
+			Assert.True(World.Active(Items + "[0]/scaler/you"));
+		}
+	}
+
+	/// <summary>The shop video pays 15 gems three times, then only after ten minutes.</summary>
+	[Fact]
+	public void ShopVideoPaysThreeTimesThenWaitsTenMinutes()
+	{
+		using(var world = new World()) {
+			world.ToTitleMenu();
+			for(int i = 1; i <= 3; ++i) {
+				ToShop(world);
+				world.Tap(AdsRoot + "/AdsToGemButton");
+				Assert.Equal(15u * (uint)i, UserData.savedata.gem);
+				Assert.False(World.Active(AdsRoot));
+				world.Tap("/ShopScene/Canvas/BackButton");
+				world.Wait(1f);
+			}
+			ToShop(world);
+			Assert.False(World.Active(AdsRoot));
+			Assert.Equal(3, SaveDataMgr.Load<UserData.SaveData>().shop_ads_to_gem_count);
+
+			world.Tap("/ShopScene/Canvas/BackButton");
+			world.Wait(1f);
+			UserData.savedata.shop_ads_to_gem_time = UserData.savedata.shop_ads_to_gem_time.AddMinutes(-11);
+			ToShop(world);
+			world.Tap(AdsRoot + "/AdsToGemButton");
+			Assert.Equal(60u, UserData.savedata.gem);
+		}
+	}
+
+	/// <summary>A gem counter moves up or down one step per 0.033 s after Set, by 10 while over 50 away, and caps at 999.</summary>
+	[Fact]
+	public void NumImgCtrlCountsTowardItsTargetAndCaps()
+	{
+		using(var world = new World()) {
+			world.ToTitleMenu();
+			NumImgCtrl counter = World.Find("/TitleScene/Canvas/MainMenu/UserGemRoot/GemNumber").GetComponent<NumImgCtrl>();
+			SingletonMono<UserData>.I().AddUserGem(60);
+			counter.Set((int)SingletonMono<UserData>.I().GetUserGemCount());
+			var seen = new List<int>();
+			for(int i = 0; i < 6; ++i) {
+				Host.Frame();
+				seen.Add(counter.m_CurrentNumber);
+			}
+			Assert.Equal(new[] { 0, 10, 10, 11, 11, 12 }, seen);
+			Assert.Equal("number_2", counter.m_NumObjects[0].GetComponent<Image>().sprite.name);
+			Assert.Equal("number_1", counter.m_NumObjects[1].GetComponent<Image>().sprite.name);
+			Assert.False(counter.m_NumObjects[2].activeSelf);
+			world.Wait(2f);
+			Assert.Equal(60, counter.m_CurrentNumber);
+
+			Host.Frame();
+			counter.Set(0);
+			seen.Clear();
+			for(int i = 0; i < 4; ++i) {
+				Host.Frame();
+				seen.Add(counter.m_CurrentNumber);
+			}
+			Assert.Equal(new[] { 60, 50, 50, 49 }, seen);
+
+			counter.Set(5000);
+			Assert.Equal(999, counter.m_AimNumber);
+			counter.Set(5000, true);
+			Assert.Equal(999, counter.m_CurrentNumber);
+			foreach(GameObject digit in counter.m_NumObjects) {
+				Assert.Equal("number_9", digit.GetComponent<Image>().sprite.name);
+			}
+		}
+	}
+
+	/// <summary>TState reports the first update after Set only once; Step restarts StepTime.</summary>
+	[Fact]
+	public void TStateFirstUpdateAndStepTime()
+	{
+		var state = new TState<SimplePopup.State>();
+		var first = new List<bool>();
+		state.Add(SimplePopup.State.Open, () => {
+			first.Add(state.Is1stUpdate());
+			if(state.StepTime >= 0.25f) {
+				state.Step = 1;
+			}
+		});
+		state.Set(SimplePopup.State.Open);
+		for(int i = 0; i < 3; ++i) {
+			state.Update(0.1f);
+			Assert.False(state.Is1stUpdate());
+		}
+		Assert.Equal(new[] { true, false, false }, first);
+		Assert.Equal(0.3f, state.StepTime, 4);
+		state.Update(0.1f);
+		Assert.Equal(1, state.Step);
+		Assert.Equal(0f, state.StepTime);
+		Assert.Equal(0.4f, state.Time, 4);
+		state.Set(SimplePopup.State.Open);
+		state.Update(0.1f);
+		Assert.True(first[first.Count - 1]);
+		Assert.Equal(0, state.Step);
+	}
+
+	/// <summary>LoadAsync holds a stage at 0.9 until TransScene; stage 121 wraps to the first stage's scene.</summary>
+	[Fact]
+	public void SceneLoaderHoldsActivationUntilTransScene()
+	{
+		using(var world = new World()) {
+			world.ToTitleMenu();
+			Assert.Equal(StageFileTable.GetSceneFile(0), StageFileTable.GetSceneFile(120));
+			string stage = StageFileTable.GetSceneFile(120);
+			SceneLoader.LoadAsync(stage);
+			world.Wait(1f);
+			Assert.True(SceneLoader.isLoaded);
+			Assert.False(SceneManager.GetSceneByName(stage).isLoaded);
+			Assert.True(World.Active("/TitleScene"));
+
+			SceneLoader.TransScene();
+			Host.Frame();
+			Assert.True(SceneManager.GetSceneByName(stage).isLoaded);
+			Assert.False(World.Active("/TitleScene"));
+		}
+	}
+
+	// A popup built as example/Library does, on a canvas that takes taps; answers are collected.
+	static SimplePopup ShowPopup(SimplePopup.Type type, float fadeSec, List<SimplePopup.Answer> answers)
+	{
+		Host.RegisterScene("Popup", () => {
+			var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster));
+			var popupObject = new GameObject("SimplePopup");
+			popupObject.transform.SetParent(canvas.transform);
+			var parts = new GameObject("parts", typeof(Image));
+			parts.transform.SetParent(popupObject.transform);
+			var title = new GameObject("title", typeof(Text));
+			title.transform.SetParent(parts.transform);
+			var content = new GameObject("content", typeof(Text));
+			content.transform.SetParent(parts.transform);
+			var popup = popupObject.AddComponent<SimplePopup>();
+			if(type == SimplePopup.Type.HasButton) {
+				var yes = new GameObject("YesButton", typeof(Image), typeof(Button));
+				yes.transform.SetParent(parts.transform);
+				yes.GetComponent<Button>().onClick.AddListener(popup.OnClick_Yes);
+				var no = new GameObject("NoButton", typeof(Image), typeof(Button));
+				no.transform.SetParent(parts.transform);
+				no.GetComponent<Button>().onClick.AddListener(popup.OnClick_No);
+			}
+			Host.SetField(popup, "m_PartsRoot", parts);
+			Host.SetField(popup, "m_TitleTextObj", title);
+			Host.SetField(popup, "m_ContentTextObj", content);
+			Host.SetField(popup, "m_Type", type);
+			Host.SetField(popup, "m_FadeSec", fadeSec);
+		});
+		Host.LoadFirstScene("Popup");
+		SimplePopup shown = UnityEngine.Object.FindObjectOfType<SimplePopup>();
+		shown.Set("Notice", "A popup.", answers.Add);
+		return shown;
+	}
+
+	static float Alpha() { return GameObject.Find("/Canvas/SimplePopup/parts/title").GetComponent<Text>().color.a; }
+
+	/// <summary>A button popup fades in, hands the tapped answer to its callback once and fades out.</summary>
+	[Fact]
+	public void PopupAnswerReachesCallbackAndFadesOut()
+	{
+		using(var world = new World()) {
+			var answers = new List<SimplePopup.Answer>();
+			ShowPopup(SimplePopup.Type.HasButton, 0.34f, answers);
+			world.Wait(0.5f);
+			Assert.Equal(1f, Alpha());
+			Assert.Null(Host.Tap(GameObject.Find("/Canvas/SimplePopup/parts/NoButton")));
+			world.Wait(1.5f);
+			Assert.Equal(new[] { SimplePopup.Answer.No }, answers);
+			Assert.Equal(0f, Alpha());
+		}
+	}
+
+	/// <summary>Mends 7 and 9: with no fade a no-button popup still waits for a click, which answers Ok.</summary>
+	[Fact]
+	public void PopupWithoutFadeAnswersOkOnClick()
+	{
+		using(var world = new World()) {
+			var answers = new List<SimplePopup.Answer>();
+			ShowPopup(SimplePopup.Type.NoButton, 0f, answers);
+			world.Wait(0.1f);
+			Host.Click();
+			world.Wait(1f);
+			Assert.Equal(new[] { SimplePopup.Answer.Ok }, answers);
+			Assert.Equal(0f, Alpha());
+		}
+	}
+
+	/// <summary>Mend 8: Close fades out a popup that is open and waiting, with no answer.</summary>
+	[Fact]
+	public void PopupCloseFadesOutAnOpenPopup()
+	{
+		using(var world = new World()) {
+			var answers = new List<SimplePopup.Answer>();
+			SimplePopup popup = ShowPopup(SimplePopup.Type.HasButton, 0.34f, answers);
+			world.Wait(0.5f);
+			popup.Close();
+			world.Wait(0.5f);
+			Assert.Equal(0f, Alpha());
+			Assert.Empty(answers);
+		}
+	}
+
+	// The tracker picks its platform once per process, so each platform gets a fresh one.
+	static Tracker TrackerOn(RuntimePlatform platform)
+	{
+		Host.platform = platform;
+		typeof(Tracker).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		return Tracker.Instance;
+	}
+
+	/// <summary>Item and Member payloads reach the platform call with their wire keys.</summary>
+	[Fact]
+	public void TrackerPayloadsCarryItemAndMemberKeys()
+	{
+		using(var world = new World()) {
+			Tracker tracker = TrackerOn(RuntimePlatform.Android);
+			var items = new List<Item> {
+				new Item.Builder().SetCode("ball_01").SetName("Ball").SetUnitPrice(100).SetQuantity(2).Build(),
+			};
+			tracker.BoughtItems("order-1", 200, 0, 0, 0, items);
+			tracker.RegisteredMember(new Member.Builder().SetSex(Member.Sex.Female).SetGeneration(Member.Generation.Twenties).SetAccountId("player-1").Build());
+			Assert.Contains("Tracker.boughtItems(\"{\"eo\": \"order-1\",\"ez\": 200,", world.Output);
+			Assert.Contains("\"items\": [{\"ec1\": \"\",", world.Output);
+			Assert.Contains("\"en\": \"Ball\",", world.Output);
+			Assert.Contains("\"ei\": \"ball_01\",", world.Output);
+			Assert.Contains("\"eq\": 2,\"eup\": 100}]}\")", world.Output);
+			Assert.Contains("Tracker.registeredMember(\"{\"sx\": 2,\"gn\": 20,\"oc\": \"\",\"pf\": \"\",\"ac\": \"player-1\"}\")", world.Output);
+		}
+	}
+
+	/// <summary>Mend 2: Android gets the Java plugin, iPhone the native calls, any other platform the Stub.</summary>
+	[Fact]
+	public void TrackingFactoryChoosesByPlatform()
+	{
+		using(var world = new World()) {
+			TrackerOn(RuntimePlatform.Android).OpenedApp();
+			Assert.Contains("AndroidJavaObject net.nex8.tracking.unity.Tracker.openedApp()", world.Output);
+
+			Exception native = Record.Exception(() => TrackerOn(RuntimePlatform.IPhonePlayer).OpenedApp());
+			Assert.True(native is EntryPointNotFoundException || native is DllNotFoundException, "got " + native);
+
+			world.ClearOutput();
+			TrackerOn(RuntimePlatform.LinuxPlayer).OpenedApp();
+			Assert.Equal("OpenedApp", world.Output.Trim());
+		}
+	}
+}

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 // One short example of the two library parts of src/: the SimplePopup control and the bundled Nex8 tracking SDK.
-public static class Program
+public static class LibraryExample
 {
 	public static void Main()
 	{
@@ -21,10 +21,30 @@ public static class Program
 		Track();
 	}
 
-	// A popup with the parts the control expects, on a canvas that takes taps.
 	static void ShowPopup(SimplePopup.Type type, float fadeSec)
 	{
 		Host.Reset();
+		RegisterPopupScene(type, fadeSec);
+		Host.LoadFirstScene("Popup");
+
+		var shown = UnityEngine.Object.FindObjectOfType<SimplePopup>();
+		shown.Set("Notice", "A " + type + " popup.", answer => Console.WriteLine("popup answered: " + (int)answer + " (" + answer + ")"));
+		Host.Run(0.5f);
+		Text titleText = GameObject.Find("/Canvas/SimplePopup/parts/title").GetComponent<Text>();
+		Console.WriteLine(type + " popup faded in: alpha " + titleText.color.a);
+		if(type == SimplePopup.Type.HasButton) {
+			Console.WriteLine("tap YesButton: " + (Host.Tap(GameObject.Find("/Canvas/SimplePopup/parts/YesButton")) ?? "pressed"));
+		} else {
+			Console.WriteLine("mouse press");
+			Host.Click();
+		}
+		Host.Run(1.5f);
+		Console.WriteLine(type + " popup faded out: alpha " + titleText.color.a);
+	}
+
+	// The "Popup" scene: a popup with the parts the control expects, on a canvas that takes taps.
+	public static void RegisterPopupScene(SimplePopup.Type type, float fadeSec)
+	{
 		Host.RegisterScene("Popup", () => {
 			var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster));
 			var popupObject = new GameObject("SimplePopup");
@@ -50,21 +70,6 @@ public static class Program
 			Host.SetField(popup, "m_Type", type);
 			Host.SetField(popup, "m_FadeSec", fadeSec);
 		});
-		Host.LoadFirstScene("Popup");
-
-		var shown = UnityEngine.Object.FindObjectOfType<SimplePopup>();
-		shown.Set("Notice", "A " + type + " popup.", answer => Console.WriteLine("popup answered: " + (int)answer + " (" + answer + ")"));
-		Host.Run(0.5f);
-		Text titleText = GameObject.Find("/Canvas/SimplePopup/parts/title").GetComponent<Text>();
-		Console.WriteLine(type + " popup faded in: alpha " + titleText.color.a);
-		if(type == SimplePopup.Type.HasButton) {
-			Console.WriteLine("tap YesButton: " + (Host.Tap(GameObject.Find("/Canvas/SimplePopup/parts/YesButton")) ?? "pressed"));
-		} else {
-			Console.WriteLine("mouse press");
-			Host.Click();
-		}
-		Host.Run(1.5f);
-		Console.WriteLine(type + " popup faded out: alpha " + titleText.color.a);
 	}
 
 	static void Track()

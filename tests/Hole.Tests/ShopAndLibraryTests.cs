@@ -176,34 +176,10 @@ public class ShopAndLibraryTests
 		}
 	}
 
-	// A popup built as example/Library does, on a canvas that takes taps; answers are collected.
+	// The library example's popup, shown; answers are collected.
 	static SimplePopup ShowPopup(SimplePopup.Type type, float fadeSec, List<SimplePopup.Answer> answers)
 	{
-		Host.RegisterScene("Popup", () => {
-			var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster));
-			var popupObject = new GameObject("SimplePopup");
-			popupObject.transform.SetParent(canvas.transform);
-			var parts = new GameObject("parts", typeof(Image));
-			parts.transform.SetParent(popupObject.transform);
-			var title = new GameObject("title", typeof(Text));
-			title.transform.SetParent(parts.transform);
-			var content = new GameObject("content", typeof(Text));
-			content.transform.SetParent(parts.transform);
-			var popup = popupObject.AddComponent<SimplePopup>();
-			if(type == SimplePopup.Type.HasButton) {
-				var yes = new GameObject("YesButton", typeof(Image), typeof(Button));
-				yes.transform.SetParent(parts.transform);
-				yes.GetComponent<Button>().onClick.AddListener(popup.OnClick_Yes);
-				var no = new GameObject("NoButton", typeof(Image), typeof(Button));
-				no.transform.SetParent(parts.transform);
-				no.GetComponent<Button>().onClick.AddListener(popup.OnClick_No);
-			}
-			Host.SetField(popup, "m_PartsRoot", parts);
-			Host.SetField(popup, "m_TitleTextObj", title);
-			Host.SetField(popup, "m_ContentTextObj", content);
-			Host.SetField(popup, "m_Type", type);
-			Host.SetField(popup, "m_FadeSec", fadeSec);
-		});
+		LibraryExample.RegisterPopupScene(type, fadeSec);
 		Host.LoadFirstScene("Popup");
 		SimplePopup shown = UnityEngine.Object.FindObjectOfType<SimplePopup>();
 		shown.Set("Notice", "A popup.", answers.Add);

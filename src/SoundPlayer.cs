@@ -12,8 +12,6 @@ public class SoundPlayer
 		public AudioSource source;
 		public int handle = -1;
 		public float volume;
-		// Seconds before the clip starts; the channel is taken while it waits.
-		public float delay;
 		public float fadeInSec;
 		public float fadeInTime;
 		public float fadeOutSec;
@@ -22,7 +20,7 @@ public class SoundPlayer
 
 		public bool isFree {
 			get {
-				return !source.isPlaying && delay <= 0;
+				return !source.isPlaying;
 			}
 		}
 	}
@@ -54,10 +52,10 @@ public class SoundPlayer
 
 	/// <summary>
 	/// Plays on a free channel and returns its handle; -1 for an unknown clip, no free channel, or
-	/// while muted. fadeInSec raises the volume from 0 over that time; delaySec waits before the
-	/// clip starts.
+	/// while muted. fadeInSec raises the volume from 0 over that time; startSec is where in the clip
+	/// it starts.
 	/// </summary>
-	public int Play(string name, float volume = 1, float pitch = 1, bool loop = false, float fadeInSec = 0, float delaySec = 0)
+	public int Play(string name, float volume = 1, float pitch = 1, bool loop = false, float fadeInSec = 0, float startSec = 0)
 	{
 		if(isMute) {
 			return -1;
@@ -74,7 +72,6 @@ public class SoundPlayer
 
 		ch.handle = m_NextHandle++;
 		ch.volume = volume;
-		ch.delay = delaySec;
 		ch.fadeInSec = fadeInSec;
 		ch.fadeInTime = 0;
 		ch.fadingOut = false;
@@ -82,9 +79,8 @@ public class SoundPlayer
 		ch.source.pitch = pitch;
 		ch.source.loop = loop;
 		ch.source.volume = (fadeInSec > 0) ? 0 : volume;
-		if(delaySec <= 0) {
-			ch.source.Play();
-		}
+		ch.source.time = startSec;
+		ch.source.Play();
 		return ch.handle;
 	}
 
@@ -141,14 +137,6 @@ public class SoundPlayer
 	public void Update(float dt)
 	{
 		foreach(Channel ch in m_Channels) {
-			if(ch.delay > 0) {
-				ch.delay -= dt;
-				if(ch.delay <= 0) {
-					ch.delay = 0;
-					ch.source.Play();
-				}
-				continue;
-			}
 			if(!ch.source.isPlaying) {
 				continue;
 			}
@@ -181,7 +169,6 @@ public class SoundPlayer
 
 	private void StopChannel(Channel ch, float fadeSec)
 	{
-		ch.delay = 0;
 		if(fadeSec <= 0) {
 			ch.fadingOut = false;
 			ch.source.Stop();

@@ -231,7 +231,7 @@ public class StageTests
 		}
 	}
 
-	/// <summary>ResultScene's ads timing: ten plays give an interstitial and a free gem; a fifth miss in a row none; Japanese needs score 5, others 8; offline none.</summary>
+	/// <summary>ResultScene's ads timing: ten plays give an interstitial and a free gem; a fifth miss in a row none; Japanese needs score 5, others 8; offline none; after an interstitial a clear's gem counter still counts to the new total.</summary>
 	[Fact]
 	public void ResultAdsTimingRules()
 	{
@@ -243,6 +243,12 @@ public class StageTests
 			MissWithAds(world, SystemLanguage.Japanese, true, 0, 0, 4, 3);
 			MissWithAds(world, SystemLanguage.English, true, 0, 0, 6, 0);
 			MissWithAds(world, SystemLanguage.Japanese, false, 0, 0, 4, 0);
+
+			UserData.savedata.play_count4free_gem = 9;
+			Jump(world, "Right");
+			world.Wait(3f);
+			Assert.Contains("Ads: interstitial shown", world.Output);
+			Assert.Equal(10, Aim(Cleared + "UserGemRoot/GemNumber"));
 		}
 	}
 

@@ -38,19 +38,13 @@ public static class SaveDataMgr
 	}
 
 	/// <summary>
-	/// new T() when there is no file, or when the file cannot be read as T.
+	/// new T() when there is no file.
 	/// </summary>
 	public static T Load<T>() where T : new()
 	{
 		if(!File.Exists(path)) {
 			return new T();
 		}
-		try {
-			T data = JsonSerializer.Deserialize<T>(File.ReadAllText(path), m_Options);
-			return (data == null) ? new T() : data;
-		} catch(JsonException e) {
-			Debug.LogError("SaveDataMgr: " + path + " unreadable: " + e.Message);
-			return new T();
-		}
+		return JsonSerializer.Deserialize<T>(File.ReadAllText(path), m_Options);
 	}
 }

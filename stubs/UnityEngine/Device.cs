@@ -10,7 +10,6 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 		public static float time { get; internal set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float unscaledDeltaTime { get { return deltaTime; } }
 		public static int frameCount { get; internal set; }
 		public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
 	}

@@ -58,7 +58,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) { Engine.QueueDestroy(obj); }
 		public static void Destroy(Object obj, float t) { Engine.QueueDestroy(obj); }
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -341,7 +340,6 @@ namespace UnityEngine
 				Engine.RefreshComponent(this);
 			}
 		}
-		public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject.activeInHierarchy; } }
 	}
 
 	public class YieldInstruction { }
@@ -366,19 +364,9 @@ namespace UnityEngine
 			Engine.Step(co);
 			return co;
 		}
-		public void StopCoroutine(Coroutine co) { if(co != null) { co.m_Done = true; } }
-		public void StopAllCoroutines()
-		{
-			foreach(Coroutine co in Engine.Coroutines) {
-				if(co.m_Owner == (object)this) {
-					co.m_Done = true;
-				}
-			}
-		}
-		public static void print(object message) { Debug.Log(message); }
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Transform m_Parent;
 		internal List<Transform> m_Children = new List<Transform>();
@@ -399,7 +387,6 @@ namespace UnityEngine
 			set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value.x, value.y, value.z); } }
-		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value.x, value.y, value.z); } }
 		public Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
 
 		public Vector3 TransformPoint(Vector3 p)
@@ -426,7 +413,6 @@ namespace UnityEngine
 		public Transform root { get { Transform t = this; while(t.m_Parent != null) { t = t.m_Parent; } return t; } }
 		public int childCount { get { return m_Children.Count; } }
 		public Transform GetChild(int index) { return m_Children[index]; }
-		public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
 
 		public void SetParent(Transform newParent) { SetParent(newParent, true); }
 		public void SetParent(Transform newParent, bool worldPositionStays)

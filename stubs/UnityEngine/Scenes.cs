@@ -66,18 +66,7 @@ namespace UnityEngine.SceneManagement
 		static List<SceneData> s_Scenes = new List<SceneData>();
 		static List<Request> s_Requests = new List<Request>();
 
-		public static int sceneCount { get { return s_Scenes.Count; } }
-
 		public static Scene GetActiveScene() { return new Scene(ActiveSceneData); }
-		public static bool SetActiveScene(Scene scene)
-		{
-			if(!scene.isLoaded) {
-				return false;
-			}
-			ActiveSceneData = scene.m_Data;
-			return true;
-		}
-
 		public static Scene GetSceneByName(string name)
 		{
 			for(int i = s_Scenes.Count - 1; i >= 0; --i) {

@@ -184,36 +184,21 @@ public static partial class GameHost
 
 	//-- makers
 
-	private static GameObject Make(string name, Transform parent)
+	private static GameObject Make(string name, Transform parent, float x = 0f, float y = 0f)
 	{
 		var go = new GameObject(name);
 		if(parent != null) {
 			go.transform.SetParent(parent, false);
 		}
-		return go;
-	}
-
-	private static GameObject Make(string name, Transform parent, float x, float y)
-	{
-		GameObject go = Make(name, parent);
 		go.transform.localPosition = new Vector3(x, y, 0f);
 		return go;
 	}
 
 	// A UI object: every object under a Canvas has a RectTransform.
-	private static GameObject MakeUI(string name, Transform parent)
+	private static GameObject MakeUI(string name, Transform parent, float x = 0f, float y = 0f)
 	{
-		var go = new GameObject(name, typeof(RectTransform));
-		if(parent != null) {
-			go.transform.SetParent(parent, false);
-		}
-		return go;
-	}
-
-	private static GameObject MakeUI(string name, Transform parent, float x, float y)
-	{
-		GameObject go = MakeUI(name, parent);
-		go.transform.localPosition = new Vector3(x, y, 0f);
+		GameObject go = Make(name, parent, x, y);
+		go.AddComponent<RectTransform>();
 		return go;
 	}
 

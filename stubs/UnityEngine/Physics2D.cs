@@ -329,19 +329,14 @@ namespace UnityEngine
 		// Sends the message to both objects; each gets the other's side. Destroyed objects are skipped.
 		static void Dispatch(Contact c, string method)
 		{
-			if(c.trigger) {
-				if(c.circle != null && c.other != null) {
-					c.circle.gameObject.Send(method, c.other);
-				}
-				if(c.other != null && c.circle != null) {
-					c.other.gameObject.Send(method, c.circle);
-				}
+			if(c.circle == null || c.other == null) {
 				return;
 			}
-			if(c.circle != null && c.other != null) {
+			if(c.trigger) {
+				c.circle.gameObject.Send(method, c.other);
+				c.other.gameObject.Send(method, c.circle);
+			} else {
 				c.circle.gameObject.Send(method, MakeCollision(c.other, c.point, c.normal, c.relativeVelocity));
-			}
-			if(c.other != null && c.circle != null) {
 				c.other.gameObject.Send(method, MakeCollision(c.circle, c.point, -c.normal, -c.relativeVelocity));
 			}
 		}

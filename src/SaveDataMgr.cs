@@ -1,6 +1,5 @@
 using System.IO;
 using System.Text.Json;
-using System.Text.Json.Serialization;
 using UnityEngine;
 
 /// <summary>
@@ -10,11 +9,8 @@ public static class SaveDataMgr
 {
 	private static string m_FileName = "savedata";
 
-	// Replace: a loaded list takes the place of the one the constructor made instead of being
-	// appended to it.
 	private static readonly JsonSerializerOptions m_Options = new JsonSerializerOptions {
 		IncludeFields = true,
-		PreferredObjectCreationHandling = JsonObjectCreationHandling.Replace,
 	};
 
 	private static string path {
@@ -30,10 +26,6 @@ public static class SaveDataMgr
 
 	public static void Save<T>(T data)
 	{
-		string dir = Path.GetDirectoryName(path);
-		if(!string.IsNullOrEmpty(dir)) {
-			Directory.CreateDirectory(dir);
-		}
 		File.WriteAllText(path, JsonSerializer.Serialize(data, m_Options));
 	}
 

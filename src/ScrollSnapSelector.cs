@@ -3,8 +3,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Snaps the horizontal ScrollRect beside it to whole pages, one content child per page. When the
-/// scroll is left between pages it moves to the nearest page over a
-/// few frames.
+/// scroll is left between pages it moves to the nearest page over a few frames.
 /// </summary>
 public class ScrollSnapSelector : MonoBehaviour
 {

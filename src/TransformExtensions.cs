@@ -31,11 +31,6 @@ public static class TransformExtensions
 		transform.localPosition = pos;
 	}
 
-	public static void SetLocalPosition(this Transform transform, float x, float y, float z)
-	{
-		transform.localPosition = new Vector3(x, y, z);
-	}
-
 	public static void SetPosition(this Transform transform, float x, float y, float z)
 	{
 		transform.position = new Vector3(x, y, z);

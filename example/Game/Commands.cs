@@ -88,12 +88,7 @@ public static partial class GameHost
 
 	private static void Tap(string path, TextWriter output)
 	{
-		GameObject target = FindPath(path);
-		if(target == null) {
-			output.WriteLine("tap: not found");
-			return;
-		}
-		string reason = Host.Tap(target);
+		string reason = Host.Tap(FindPath(path));
 		if(reason != null) {
 			output.WriteLine("tap: " + reason);
 			return;
@@ -258,8 +253,6 @@ public static partial class GameHost
 		int open = part.LastIndexOf('[');
 		if(open > 0 && part.EndsWith("]") && int.TryParse(part.Substring(open + 1, part.Length - open - 2), out index)) {
 			name = part.Substring(0, open);
-		} else {
-			index = 0;
 		}
 		foreach(GameObject go in candidates) {
 			if(go.name == name) {

@@ -13,22 +13,21 @@ public static class LibraryExample
 		ShowPopup(SimplePopup.Type.HasButton, 0.34f);
 		ShowPopup(SimplePopup.Type.NoButton, 0f);
 
-		Host.platform = RuntimePlatform.Android;
-		Track();
-		// The tracker picks its platform once per process; start it afresh to show the Stub on another platform.
+		Track(TrackerOn(RuntimePlatform.Android));
+		Track(TrackerOn(RuntimePlatform.LinuxPlayer));
+	}
+
+	// The tracker picks its platform once per process; it is started afresh to show another platform.
+	public static Tracker TrackerOn(RuntimePlatform platform)
+	{
+		Host.platform = platform;
 		typeof(Tracker).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		Host.platform = RuntimePlatform.LinuxPlayer;
-		Track();
+		return Tracker.Instance;
 	}
 
 	static void ShowPopup(SimplePopup.Type type, float fadeSec)
 	{
-		Host.Reset();
-		RegisterPopupScene(type, fadeSec);
-		Host.LoadFirstScene("Popup");
-
-		var shown = UnityEngine.Object.FindObjectOfType<SimplePopup>();
-		shown.Set("Notice", "A " + type + " popup.", answer => Console.WriteLine("popup answered: " + (int)answer + " (" + answer + ")"));
+		OpenPopup(type, fadeSec, answer => Console.WriteLine("popup answered: " + (int)answer + " (" + answer + ")"));
 		Host.Run(0.5f);
 		Text titleText = GameObject.Find("/Canvas/SimplePopup/parts/title").GetComponent<Text>();
 		Console.WriteLine(type + " popup faded in: alpha " + titleText.color.a);
@@ -42,8 +41,19 @@ public static class LibraryExample
 		Console.WriteLine(type + " popup faded out: alpha " + titleText.color.a);
 	}
 
+	// A fresh world showing the "Popup" scene, its popup opened with a notice that answers to callback.
+	public static SimplePopup OpenPopup(SimplePopup.Type type, float fadeSec, Action<SimplePopup.Answer> callback)
+	{
+		Host.Reset();
+		RegisterPopupScene(type, fadeSec);
+		Host.LoadFirstScene("Popup");
+		var shown = UnityEngine.Object.FindObjectOfType<SimplePopup>();
+		shown.Set("Notice", "A " + type + " popup.", callback);
+		return shown;
+	}
+
 	// The "Popup" scene: a popup with the parts the control expects, on a canvas that takes taps.
-	public static void RegisterPopupScene(SimplePopup.Type type, float fadeSec)
+	static void RegisterPopupScene(SimplePopup.Type type, float fadeSec)
 	{
 		Host.RegisterScene("Popup", () => {
 			var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster));
@@ -72,10 +82,9 @@ public static class LibraryExample
 		});
 	}
 
-	static void Track()
+	static void Track(Tracker tracker)
 	{
 		Console.WriteLine("-- tracking on " + Application.platform);
-		Tracker tracker = Tracker.Instance;
 		tracker.Initialize("sample-sdk-key");
 		tracker.SetTrackingMode(Tracker.Mode.Debug);
 		tracker.OpenedApp();

@@ -33,16 +33,6 @@ namespace ElnebexGameCenter
 			public string id { get; set; }
 			public double percentCompleted { get; set; }
 			public bool completed { get { return percentCompleted >= 100.0; } }
-			public bool hidden { get { return false; } }
-			public DateTime lastReportedDate { get; set; }
-
-			public void ReportProgress(Action<bool> callback)
-			{
-				SingletonMono<ElnebexGameCenter>.I().UpdateAchivement(id, percentCompleted);
-				if(callback != null) {
-					callback(true);
-				}
-			}
 		}
 
 		/// <summary>
@@ -111,7 +101,6 @@ namespace ElnebexGameCenter
 			}
 			Achievement achievement = (Achievement)GetAchievementData(id);
 			achievement.percentCompleted = Math.Max(achievement.percentCompleted, percent);
-			achievement.lastReportedDate = DateTime.Now;
 			Debug.Log("GameCenter: achievement " + id + " " + achievement.percentCompleted + "%");
 		}
 

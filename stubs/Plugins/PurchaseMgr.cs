@@ -13,12 +13,6 @@ public class PurchaseMgr : SingletonMono<PurchaseMgr>
 		Failure,
 	}
 
-	/// <summary>
-	/// For tests only: when true the store answers paid, so a purchase succeeds and a restore finds
-	/// NoAds. Nothing in the game or the host sets it.
-	/// </summary>
-	public bool storeAnswersPaid = false;
-
 	// The frame a request was made on; the store answers on a later frame.
 	private int m_RequestFrame = 0;
 	private ItemName m_Item;
@@ -64,33 +58,12 @@ public class PurchaseMgr : SingletonMono<PurchaseMgr>
 		}
 		if(isPurchasing) {
 			isPurchasing = false;
-			if(storeAnswersPaid) {
-				Grant(m_Item);
-				// This store has no price list or receipt to report.
-				ElnebexAnalytics.Transaction(m_Item.ToString(), 0m, "", "");
-				Debug.Log("Store: purchase " + m_Item + " paid");
-			} else {
-				Debug.Log("Store: purchase " + m_Item + " not made");
-			}
+			Debug.Log("Store: purchase " + m_Item + " not made");
 		}
 		if(isRestoring) {
 			isRestoring = false;
-			if(storeAnswersPaid) {
-				Grant(ItemName.NoAds);
-				restoreState = RestoreState.Success;
-				Debug.Log("Store: restored " + ItemName.NoAds);
-			} else {
-				restoreState = RestoreState.Nop;
-				Debug.Log("Store: nothing to restore");
-			}
-		}
-	}
-
-	private void Grant(ItemName item)
-	{
-		if(item == ItemName.NoAds) {
-			SingletonMono<UserData>.I().SetNoAdsFlag(true);
-			SingletonMono<UserData>.I().Save();
+			restoreState = RestoreState.Nop;
+			Debug.Log("Store: nothing to restore");
 		}
 	}
 }

@@ -9,22 +9,13 @@ namespace UnityEngine
 		internal static float s_LevelLoadTime;
 		public static float deltaTime { get; internal set; }
 		public static float time { get; internal set; }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedDeltaTime { get; } = 0.02f;
 		public static int frameCount { get; internal set; }
 		public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
 	}
 
 	public enum KeyCode {
-		None = 0,
-		Backspace = 8,
-		Return = 13,
-		Escape = 27,
 		Space = 32,
-		A = 97,
-		LeftArrow = 276,
-		RightArrow = 275,
-		UpArrow = 273,
-		DownArrow = 274,
 	}
 
 	public static class Input
@@ -44,20 +35,14 @@ namespace UnityEngine
 	}
 
 	public enum NetworkReachability {
-		NotReachable,
-		ReachableViaCarrierDataNetwork,
-		ReachableViaLocalAreaNetwork,
+		NotReachable = 0,
+		ReachableViaLocalAreaNetwork = 2,
 	}
 
 	public enum RuntimePlatform {
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		WindowsEditor = 7,
 		IPhonePlayer = 8,
 		Android = 11,
 		LinuxPlayer = 13,
-		LinuxEditor = 16,
 	}
 
 	public static class Application
@@ -70,10 +55,11 @@ namespace UnityEngine
 		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 	}
 
+	// A phone's portrait screen, in pixels.
 	public static class Screen
 	{
-		public static int width { get { return Host.screenWidth; } }
-		public static int height { get { return Host.screenHeight; } }
+		public static int width { get { return 750; } }
+		public static int height { get { return 1334; } }
 	}
 
 	public class Camera : Behaviour

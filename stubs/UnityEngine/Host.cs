@@ -2,6 +2,7 @@
 // and does not show to scripts): registering scenes and assets, setting serialized fields, the frame loop, taps and
 // device settings.
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -17,8 +18,6 @@ namespace UnityEngine
 		public static NetworkReachability network = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static RuntimePlatform platform = RuntimePlatform.Android;
 		public static string dataPath = "save";
-		public static int screenWidth = 750;
-		public static int screenHeight = 1334;
 
 		public static void RegisterScene(string name, Action build) { SceneManager.Builders[name] = build; }
 		public static void RegisterAsset(string path, Object asset) { Resources.Assets[path] = asset; }
@@ -33,14 +32,23 @@ namespace UnityEngine
 		// Sets a field as a scene file would, private ones and those of base classes included.
 		public static void SetField(object target, string field, object value)
 		{
-			for(Type t = target.GetType(); t != null; t = t.BaseType) {
-				FieldInfo fi = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if(fi != null) {
+			foreach(MemberInfo m in Members(target.GetType(), field)) {
+				if(m is FieldInfo fi) {
 					fi.SetValue(target, value);
 					return;
 				}
 			}
 			throw new MissingFieldException(target.GetType().Name, field);
+		}
+
+		// The instance members of that name, whatever their visibility, on the type and then on each base type.
+		internal static IEnumerable<MemberInfo> Members(Type type, string name)
+		{
+			for(Type t = type; t != null; t = t.BaseType) {
+				foreach(MemberInfo m in t.GetMember(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					yield return m;
+				}
+			}
 		}
 
 		public static void SetDefaultState(Animator animator, string state) { animator.defaultState = state; }

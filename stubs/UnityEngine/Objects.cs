@@ -21,15 +21,7 @@ namespace UnityEngine
 
 	[Flags]
 	public enum HideFlags {
-		None = 0,
 		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
-		HideAndDontSave = 61,
 	}
 
 	public class Object
@@ -57,7 +49,6 @@ namespace UnityEngine
 		public override string ToString() { return name; }
 
 		public static void Destroy(Object obj) { Engine.QueueDestroy(obj); }
-		public static void Destroy(Object obj, float t) { Engine.QueueDestroy(obj); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -136,7 +127,6 @@ namespace UnityEngine
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
@@ -148,7 +138,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return (Transform)m_Components[0]; } }
-		public GameObject gameObject { get { return this; } }
 		public Scene scene { get { return new Scene(transform.root.gameObject.m_Scene); } }
 
 		public bool activeSelf { get { return m_ActiveSelf; } }
@@ -173,8 +162,6 @@ namespace UnityEngine
 			m_ActiveSelf = value;
 			Engine.RefreshActivation(this);
 		}
-
-		public bool CompareTag(string t) { return tag == t; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
@@ -312,12 +299,11 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return m_GameObject; } }
 		public Transform transform { get { return m_GameObject.transform; } }
-		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
-		public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
+		public string tag { get { return m_GameObject.tag; } }
+		public override string name { get { return m_GameObject.name; } }
 
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
@@ -409,7 +395,7 @@ namespace UnityEngine
 			rotation = q * rotation;
 		}
 
-		public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
+		public Transform parent { get { return m_Parent; } }
 		public Transform root { get { Transform t = this; while(t.m_Parent != null) { t = t.m_Parent; } return t; } }
 		public int childCount { get { return m_Children.Count; } }
 		public Transform GetChild(int index) { return m_Children[index]; }
@@ -593,12 +579,10 @@ namespace UnityEngine
 			Type type = target.GetType();
 			MethodInfo mi;
 			if(!s_Methods.TryGetValue((type, method), out mi)) {
-				for(Type t = type; t != null && mi == null; t = t.BaseType) {
-					foreach(MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-						if(m.Name == method && m.GetParameters().Length <= 1) {
-							mi = m;
-							break;
-						}
+				foreach(MemberInfo m in Host.Members(type, method)) {
+					if(m is MethodInfo found && found.GetParameters().Length <= 1) {
+						mi = found;
+						break;
 					}
 				}
 				s_Methods[(type, method)] = mi;

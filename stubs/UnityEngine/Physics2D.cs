@@ -3,23 +3,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode2D { Force, Impulse }
+	public enum ForceMode2D { Impulse }
 
 	public enum CollisionDetectionMode2D { Discrete, Continuous }
 
 	public struct LayerMask
 	{
 		static readonly Dictionary<string, int> s_Layers = new Dictionary<string, int> {
-			{ "Default", 0 }, { "TransparentFX", 1 }, { "Ignore Raycast", 2 }, { "Water", 4 }, { "UI", 5 },
 			{ "stage_parts", 8 }, { "stage_parts_unhit", 9 },
 		};
-
-		int m_Mask;
-
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
-
-		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-		public static implicit operator LayerMask(int mask) { return new LayerMask { m_Mask = mask }; }
 
 		public static int NameToLayer(string layerName)
 		{
@@ -44,22 +36,17 @@ namespace UnityEngine
 	public struct ContactPoint2D
 	{
 		public Vector2 point { get; internal set; }
-		public Vector2 normal { get; internal set; }
 	}
 
 	public class Collision2D
 	{
 		public Collider2D collider { get; internal set; }
-		public Rigidbody2D rigidbody { get; internal set; }
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
 		public ContactPoint2D[] contacts { get; internal set; }
-		public Vector2 relativeVelocity { get; internal set; }
 	}
 
 	public class Rigidbody2D : Component
 	{
-		Vector2 m_Force;
 		// Layers of the colliders touched in the last physics step.
 		internal int m_TouchedLayers;
 
@@ -78,34 +65,22 @@ namespace UnityEngine
 			}
 		}
 
-		public void AddForce(Vector2 force) { AddForce(force, ForceMode2D.Force); }
-		public void AddForce(Vector2 force, ForceMode2D mode)
-		{
-			if(mode == ForceMode2D.Impulse) {
-				velocity += force / mass;
-			} else {
-				m_Force += force;
-			}
-		}
+		public void AddForce(Vector2 force, ForceMode2D mode) { velocity += force / mass; }
 
 		// Rotation is not simulated; the spin is only kept.
-		public void AddTorque(float torque) { AddTorque(torque, ForceMode2D.Force); }
 		public void AddTorque(float torque, ForceMode2D mode) { angularVelocity += torque / mass; }
 
 		public bool IsTouchingLayers() { return m_TouchedLayers != 0; }
-		public bool IsTouchingLayers(int layerMask) { return (m_TouchedLayers & layerMask) != 0; }
 
-		// Gravity, forces and velocity over dt; a kinematic body only moves by its velocity.
+		// Gravity and velocity over dt; a kinematic body only moves by its velocity.
 		internal void Integrate(float dt)
 		{
 			if(!isKinematic) {
-				velocity += (Physics2D.gravity * gravityScale + m_Force / mass) * dt;
+				velocity += Physics2D.gravity * gravityScale * dt;
 			}
 			Vector3 p = transform.position;
 			transform.position = new Vector3(p.x + velocity.x * dt, p.y + velocity.y * dt, p.z);
 		}
-
-		internal void ClearForce() { m_Force = Vector2.zero; }
 	}
 
 	public class Collider2D : Behaviour
@@ -158,8 +133,6 @@ namespace UnityEngine
 			public Collider2D other;
 			public bool trigger;
 			public Vector2 point;
-			public Vector2 normal;
-			public Vector2 relativeVelocity;
 		}
 
 		static Dictionary<(Collider2D, Collider2D), Contact> s_Contacts = new Dictionary<(Collider2D, Collider2D), Contact>();
@@ -183,14 +156,12 @@ namespace UnityEngine
 					circles.Add(new KeyValuePair<Rigidbody2D, CircleCollider2D>(body, circle));
 				} else {
 					body.Integrate(dt);
-					body.ClearForce();
 				}
 			}
 
 			var current = new Dictionary<(Collider2D, Collider2D), Contact>();
 			foreach(var pair in circles) {
 				StepCircle(pair.Key, pair.Value, colliders, dt, current);
-				pair.Key.ClearForce();
 			}
 
 			foreach(Contact c in current.Values) {
@@ -247,8 +218,6 @@ namespace UnityEngine
 						current[(circle, other)] = c;
 					}
 					c.trigger = circle.isTrigger || other.isTrigger;
-					Rigidbody2D otherBody = other.attachedRigidbody;
-					c.relativeVelocity = body.velocity - (otherBody != null ? otherBody.velocity : Vector2.zero);
 					if(!c.trigger) {
 						// Push out along the normal and drop the velocity into the surface.
 						body.position = body.position + normal * depth;
@@ -257,7 +226,6 @@ namespace UnityEngine
 							body.velocity -= into * normal;
 						}
 					}
-					c.normal = normal;
 					c.point = circle.WorldCenter - normal * radius;
 				}
 			}
@@ -336,18 +304,16 @@ namespace UnityEngine
 				c.circle.gameObject.Send(method, c.other);
 				c.other.gameObject.Send(method, c.circle);
 			} else {
-				c.circle.gameObject.Send(method, MakeCollision(c.other, c.point, c.normal, c.relativeVelocity));
-				c.other.gameObject.Send(method, MakeCollision(c.circle, c.point, -c.normal, -c.relativeVelocity));
+				c.circle.gameObject.Send(method, MakeCollision(c.other, c.point));
+				c.other.gameObject.Send(method, MakeCollision(c.circle, c.point));
 			}
 		}
 
-		static Collision2D MakeCollision(Collider2D other, Vector2 point, Vector2 normal, Vector2 relativeVelocity)
+		static Collision2D MakeCollision(Collider2D other, Vector2 point)
 		{
 			return new Collision2D {
 				collider = other,
-				rigidbody = other.attachedRigidbody,
-				contacts = new ContactPoint2D[] { new ContactPoint2D { point = point, normal = normal } },
-				relativeVelocity = relativeVelocity,
+				contacts = new ContactPoint2D[] { new ContactPoint2D { point = point } },
 			};
 		}
 	}

@@ -8,7 +8,6 @@ namespace UnityEngine
 	// Blank placeholder art: a name and nothing else.
 	public class Sprite : Object
 	{
-		internal Sprite() { }
 		public Sprite(string name) { this.name = name; }
 	}
 
@@ -16,7 +15,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite { get; set; }
 		public bool flipX { get; set; }
-		public Color color { get; set; } = Color.white;
 	}
 
 	public class Canvas : Behaviour { }
@@ -34,21 +32,17 @@ namespace UnityEngine
 
 	public class MeshFilter : Component
 	{
-		// No per-renderer copies here, so mesh and sharedMesh are the same mesh.
 		public Mesh mesh { get; set; }
-		public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
 	}
 
 	public class MeshRenderer : Component
 	{
 		public Material sharedMaterial { get; set; }
-		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
 	}
 
 	public class Material : Object
 	{
 		internal Material() { }
-		public Material(string name) { this.name = name; }
 	}
 
 	public class TrailRenderer : Component
@@ -63,7 +57,6 @@ namespace UnityEngine
 		bool m_Playing;
 		float m_Time;
 
-		public bool isPlaying { get { return m_Playing; } }
 		public bool isStopped { get { return !m_Playing; } }
 
 		public void Play()
@@ -71,7 +64,6 @@ namespace UnityEngine
 			m_Playing = true;
 			m_Time = 0f;
 		}
-		public void Stop() { m_Playing = false; }
 
 		internal override void EngineEnable() { Play(); }
 		internal override void EngineTick(float dt)
@@ -181,7 +173,6 @@ namespace UnityEngine
 	// Blank placeholder audio: a name and a length of 0 seconds.
 	public class AudioClip : Object
 	{
-		internal AudioClip() { }
 		public AudioClip(string name) { this.name = name; }
 
 		public float length { get { return 0f; } }
@@ -195,7 +186,6 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public float time { get; set; }
 		public bool isPlaying { get { return m_Playing; } }
 

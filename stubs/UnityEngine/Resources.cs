@@ -35,7 +35,6 @@ namespace UnityEngine
 			asset.name = path;
 			return asset;
 		}
-		public static T GetBuiltinResource<T>(string path) where T : Object { return (T)GetBuiltinResource(typeof(T), path); }
 
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1f }; }
 	}

@@ -66,7 +66,6 @@ namespace UnityEngine.SceneManagement
 		static List<SceneData> s_Scenes = new List<SceneData>();
 		static List<Request> s_Requests = new List<Request>();
 
-		public static Scene GetActiveScene() { return new Scene(ActiveSceneData); }
 		public static Scene GetSceneByName(string name)
 		{
 			for(int i = s_Scenes.Count - 1; i >= 0; --i) {

@@ -50,9 +50,6 @@ namespace UnityEngine.SocialPlatforms
 		string id { get; set; }
 		double percentCompleted { get; set; }
 		bool completed { get; }
-		bool hidden { get; }
-		DateTime lastReportedDate { get; }
-		void ReportProgress(Action<bool> callback);
 	}
 }
 
@@ -69,11 +66,7 @@ namespace UnityEngine
 {
 	public enum AndroidActivityIndicatorStyle
 	{
-		DontShow = -1,
 		Large = 0,
-		InversedLarge = 1,
-		Small = 2,
-		InversedSmall = 3,
 	}
 
 	public static class Handheld
@@ -150,11 +143,9 @@ namespace UnityEngine
 			if(args == null) {
 				args = new object[0];
 			}
-			for(Type t = GetType(); t != null; t = t.BaseType) {
-				foreach(MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if(m.Name == methodName && m.GetParameters().Length == args.Length) {
-						return m.Invoke(this, args);
-					}
+			foreach(MemberInfo m in Host.Members(GetType(), methodName)) {
+				if(m is MethodInfo method && method.GetParameters().Length == args.Length) {
+					return method.Invoke(this, args);
 				}
 			}
 			throw new MissingMethodException(GetType().Name, methodName);
@@ -176,10 +167,6 @@ namespace UnityEngine
 		public static void CaptureScreenshot(string filename)
 		{
 			string path = Path.IsPathRooted(filename) ? filename : Path.Combine(Application.persistentDataPath, filename);
-			string dir = Path.GetDirectoryName(path);
-			if(!string.IsNullOrEmpty(dir)) {
-				Directory.CreateDirectory(dir);
-			}
 			File.WriteAllBytes(path, BlankPng);
 			Debug.Log("ScreenCapture.CaptureScreenshot: " + path);
 		}

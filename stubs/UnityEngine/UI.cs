@@ -61,21 +61,13 @@ namespace UnityEngine.UI
 	public struct ColorBlock
 	{
 		public Color normalColor { get; set; }
-		public Color highlightedColor { get; set; }
 		public Color pressedColor { get; set; }
-		public Color disabledColor { get; set; }
-		public float colorMultiplier { get; set; }
-		public float fadeDuration { get; set; }
 
 		public static ColorBlock defaultColorBlock {
 			get {
 				return new ColorBlock {
 					normalColor = new Color(1f, 1f, 1f, 1f),
-					highlightedColor = new Color(245f / 255, 245f / 255, 245f / 255, 1f),
 					pressedColor = new Color(200f / 255, 200f / 255, 200f / 255, 1f),
-					disabledColor = new Color(200f / 255, 200f / 255, 200f / 255, 128f / 255),
-					colorMultiplier = 1f,
-					fadeDuration = 0.1f,
 				};
 			}
 		}

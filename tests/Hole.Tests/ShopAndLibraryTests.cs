@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Nex8Tracking;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -176,16 +175,6 @@ public class ShopAndLibraryTests
 		}
 	}
 
-	// The library example's popup, shown; answers are collected.
-	static SimplePopup ShowPopup(SimplePopup.Type type, float fadeSec, List<SimplePopup.Answer> answers)
-	{
-		LibraryExample.RegisterPopupScene(type, fadeSec);
-		Host.LoadFirstScene("Popup");
-		SimplePopup shown = UnityEngine.Object.FindObjectOfType<SimplePopup>();
-		shown.Set("Notice", "A popup.", answers.Add);
-		return shown;
-	}
-
 	static float Alpha() { return GameObject.Find("/Canvas/SimplePopup/parts/title").GetComponent<Text>().color.a; }
 
 	/// <summary>A button popup fades in, hands the tapped answer to its callback once and fades out.</summary>
@@ -194,7 +183,7 @@ public class ShopAndLibraryTests
 	{
 		using(var world = new World()) {
 			var answers = new List<SimplePopup.Answer>();
-			ShowPopup(SimplePopup.Type.HasButton, 0.34f, answers);
+			LibraryExample.OpenPopup(SimplePopup.Type.HasButton, 0.34f, answers.Add);
 			world.Wait(0.5f);
 			Assert.Equal(1f, Alpha());
 			Assert.Null(Host.Tap(GameObject.Find("/Canvas/SimplePopup/parts/NoButton")));
@@ -210,7 +199,7 @@ public class ShopAndLibraryTests
 	{
 		using(var world = new World()) {
 			var answers = new List<SimplePopup.Answer>();
-			ShowPopup(SimplePopup.Type.NoButton, 0f, answers);
+			LibraryExample.OpenPopup(SimplePopup.Type.NoButton, 0f, answers.Add);
 			world.Wait(0.1f);
 			Host.Click();
 			world.Wait(1f);
@@ -225,7 +214,7 @@ public class ShopAndLibraryTests
 	{
 		using(var world = new World()) {
 			var answers = new List<SimplePopup.Answer>();
-			SimplePopup popup = ShowPopup(SimplePopup.Type.HasButton, 0.34f, answers);
+			SimplePopup popup = LibraryExample.OpenPopup(SimplePopup.Type.HasButton, 0.34f, answers.Add);
 			world.Wait(0.5f);
 			popup.Close();
 			world.Wait(0.5f);
@@ -234,20 +223,12 @@ public class ShopAndLibraryTests
 		}
 	}
 
-	// The tracker picks its platform once per process, so each platform gets a fresh one.
-	static Tracker TrackerOn(RuntimePlatform platform)
-	{
-		Host.platform = platform;
-		typeof(Tracker).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		return Tracker.Instance;
-	}
-
 	/// <summary>Item and Member payloads reach the platform call with their wire keys.</summary>
 	[Fact]
 	public void TrackerPayloadsCarryItemAndMemberKeys()
 	{
 		using(var world = new World()) {
-			Tracker tracker = TrackerOn(RuntimePlatform.Android);
+			Tracker tracker = LibraryExample.TrackerOn(RuntimePlatform.Android);
 			var items = new List<Item> {
 				new Item.Builder().SetCode("ball_01").SetName("Ball").SetUnitPrice(100).SetQuantity(2).Build(),
 			};
@@ -267,14 +248,14 @@ public class ShopAndLibraryTests
 	public void TrackingFactoryChoosesByPlatform()
 	{
 		using(var world = new World()) {
-			TrackerOn(RuntimePlatform.Android).OpenedApp();
+			LibraryExample.TrackerOn(RuntimePlatform.Android).OpenedApp();
 			Assert.Contains("AndroidJavaObject net.nex8.tracking.unity.Tracker.openedApp()", world.Output);
 
-			Exception native = Record.Exception(() => TrackerOn(RuntimePlatform.IPhonePlayer).OpenedApp());
+			Exception native = Record.Exception(() => LibraryExample.TrackerOn(RuntimePlatform.IPhonePlayer).OpenedApp());
 			Assert.True(native is EntryPointNotFoundException || native is DllNotFoundException, "got " + native);
 
 			world.ClearOutput();
-			TrackerOn(RuntimePlatform.LinuxPlayer).OpenedApp();
+			LibraryExample.TrackerOn(RuntimePlatform.LinuxPlayer).OpenedApp();
 			Assert.Equal("OpenedApp", world.Output.Trim());
 		}
 	}

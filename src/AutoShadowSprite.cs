@@ -59,6 +59,13 @@ public class AutoShadowSprite : MonoBehaviour
 			Destroy( my_shadow_object );
 	}
 
+	void OnDestroy()
+	{
+		// The mesh made in Start is not an asset, so it goes with this part.
+		if( shadowMesh )
+			Destroy( shadowMesh );
+	}
+
 	/// <summary>
 	/// Parts tagged for wider aspects are hidden on narrower screens. Example: a 640x1136 screen
 	/// gives about 0.563, below 0.625, so Require16_10 parts are disabled.

@@ -580,17 +580,20 @@ public class Ball : MonoBehaviour
         // The walls are the screen edges, 0 and Screen.width, in WorldToScreenPoint's units.
         var lweight = 0.0f;
         var rweight = (float)Screen.width;
+        // Screen pixels per world unit across the ball, so that a pixel overlap moves the ball by
+        // the matching world distance.
+        var pixelsPerUnit = (b_scrPos.x - a_scrPos.x) / (b.x - a.x);
         
         if ( a_scrPos.x < lweight)
         {
-            var offset = lweight - a_scrPos.x;
+            var offset = (lweight - a_scrPos.x) / pixelsPerUnit;
             pos.x += offset;
             rb.transform.position = pos;
             return true;
         }
         if ( b_scrPos.x > rweight )
         {
-            var offset = rweight - b_scrPos.x;
+            var offset = (rweight - b_scrPos.x) / pixelsPerUnit;
             pos.x += offset;
             rb.transform.position = pos;
             return true;

@@ -216,14 +216,19 @@ public class ShopScene : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Position in AvatarInfo.ItemList enumeration order; 0 when no entry matches.
+	/// Position among the buyable entries of AvatarInfo.ItemList, as the shop lays them out; 0 when
+	/// no entry matches.
 	/// </summary>
 	int GetIndexFromAvatarId(int avatarId)
 	{
 		int index = 0;
 		foreach (var item in AvatarInfo.ItemList)
 		{
-			if (item.Key == UserData.I().avatarId)
+			if (!item.Value.buyable)
+			{
+				continue;
+			}
+			if (item.Key == avatarId)
 			{
 				return index;
 			}
@@ -482,9 +487,10 @@ public class ShopScene : MonoBehaviour
                 } break;
                 case AvatarInfo.Price.twitterFollow:
                 {
-                    // Unlocks with no network check or page visit.
+                    // Unlocks with no network check or page visit, so the app stays in front and the
+                    // sound plays at once.
                     success = true;
-					se_request = true;
+					Sound.player.Play("soundeffectlab__decision24");
                 } break;
                 case AvatarInfo.Price.storeJump:
                 {

@@ -217,6 +217,7 @@ public class SimplePopup : MonoBehaviour
 	
 	public void Open()
 	{
+		m_Ans = SimplePopup.Answer.Waiting;
 		m_CurrAlpha = 0.0f;
 		SetAlpha(m_CurrAlpha);
 		m_State.Set( State.Open, 0 );

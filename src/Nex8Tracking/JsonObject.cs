@@ -7,7 +7,7 @@ namespace Nex8Tracking {
 		namespace Serialize {
 			/// <summary>
 			/// Minimal JSON object writer for the tracking payloads. Keys and string values are
-			/// written between quotes as given, with no escaping.
+			/// written between quotes, with quotes, backslashes and control characters escaped.
 			/// </summary>
 			public class JsonObject: IJsonSerializer {
 		
@@ -26,8 +26,8 @@ namespace Nex8Tracking {
 
 				public string ToJsonString()
 				{
-					// An empty object yields "" rather than "{}". Nested objects with no keys
-					// therefore leave nothing after their "key: ".
+					// An empty object yields "" rather than "{}"; a nested one is written as "{}"
+					// or "[]" below.
 					if (keyValuePairs.Count == 0)
 					{
 						return string.Empty;
@@ -39,22 +39,29 @@ namespace Nex8Tracking {
 
 					foreach(var pair in keyValuePairs)
 					{
-						builder.Append("\"" + pair.Key + "\"");
+						builder.Append("\"" + Escape(pair.Key) + "\"");
 						builder.Append(": ");
 
 						var val = pair.Value;
 						
-						// Only int, float and double are written bare. Other numeric types, bools
-						// and nulls match no branch, so only the key and separator are written.
+						// Numbers are written bare with a decimal point whatever the device's
+						// locale, bools as true or false and nulls as null.
 						if ( IsNumericValue( val ) ) {
-							builder.Append( val );
+							builder.Append( System.Convert.ToString( val, System.Globalization.CultureInfo.InvariantCulture ) );
 						}
 						else if (val is string) {
-							builder.Append("\"" + val + "\"");
+							builder.Append("\"" + Escape((string)val) + "\"");
+						}
+						else if (val is bool) {
+							builder.Append( (bool)val ? "true" : "false" );
+						}
+						else if (val == null) {
+							builder.Append( "null" );
 						}
 
 						else if (val is IJsonSerializer) {
-							builder.Append( ((IJsonSerializer)val).ToJsonString() );
+							string nested = ((IJsonSerializer)val).ToJsonString();
+							builder.Append( nested.Length > 0 ? nested : (val is JsonObjectArray ? "[]" : "{}") );
 						}
 					
 						builder.Append(",");
@@ -69,10 +76,24 @@ namespace Nex8Tracking {
 				}
 
 				static bool IsNumericValue(object value) {
-					if (value is int || value is float || value is double) {
+					if (value is int || value is long || value is float || value is double) {
 						return true;
 					}
 					return false;
+				}
+
+				static string Escape(string value) {
+					StringBuilder escaped = new StringBuilder();
+					foreach (char c in value) {
+						if (c == '"' || c == '\\') {
+							escaped.Append('\\').Append(c);
+						} else if (c < ' ') {
+							escaped.Append("\\u" + ((int)c).ToString("x4"));
+						} else {
+							escaped.Append(c);
+						}
+					}
+					return escaped.ToString();
 				}
 			}
 

@@ -72,7 +72,7 @@ namespace Nex8Tracking {
 		}		
 		public void BoughtItems(string order, double amountPrice, double discountPrice, double shippingPrice, double taxPrice, List<Item> items) {
 			// Order totals are written as doubles. The item array is nested under "items"; with no
-			// items that key is followed by nothing.
+			// items that key holds [].
 			JsonObject obj = new JsonObject ();
 			obj.Put ("eo", order);
 			obj.Put ("ez", amountPrice);

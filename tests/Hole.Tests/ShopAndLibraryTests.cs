@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Nex8Tracking;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -55,6 +56,18 @@ public class ShopAndLibraryTests
 			Assert.True(saved.avatar_unlocked[1]);
 			Assert.False(World.Active(Items + "[3]/scaler/you"));
 			Assert.True(World.Active(Items + "[0]/scaler/you"));
+
+			// With an avatar left out of the shop before the equipped one, the view still opens on the equipped entry.
+			TapItem(world, 3);
+			AvatarInfo.ItemList[10].buyable = false;
+			try {
+				world.Tap("/ShopScene/Canvas/BackButton");
+				world.Wait(1f);
+				ToShop(world);
+				Assert.Equal(2, World.Find("/ShopScene/Canvas/ScrollView").GetComponent<ScrollSnapSelector>().hIndex);
+			} finally {
+				AvatarInfo.ItemList[10].buyable = true;
+			}
 		}
 	}
 
@@ -177,19 +190,25 @@ public class ShopAndLibraryTests
 
 	static float Alpha() { return GameObject.Find("/Canvas/SimplePopup/parts/title").GetComponent<Text>().color.a; }
 
-	/// <summary>A button popup fades in, hands the tapped answer to its callback once and fades out.</summary>
+	/// <summary>A button popup fades in, hands the tapped answer to its callback once and fades out; opened again, it waits for a new answer.</summary>
 	[Fact]
 	public void PopupAnswerReachesCallbackAndFadesOut()
 	{
 		using(var world = new World()) {
 			var answers = new List<SimplePopup.Answer>();
-			LibraryExample.OpenPopup(SimplePopup.Type.HasButton, 0.34f, answers.Add);
+			SimplePopup popup = LibraryExample.OpenPopup(SimplePopup.Type.HasButton, 0.34f, answers.Add);
 			world.Wait(0.5f);
 			Assert.Equal(1f, Alpha());
 			Assert.Null(Host.Tap(GameObject.Find("/Canvas/SimplePopup/parts/NoButton")));
 			world.Wait(1.5f);
 			Assert.Equal(new[] { SimplePopup.Answer.No }, answers);
 			Assert.Equal(0f, Alpha());
+
+			// Opened again, it waits for a new answer.
+			popup.Open();
+			world.Wait(1.5f);
+			Assert.Single(answers);
+			Assert.Equal(1f, Alpha());
 		}
 	}
 
@@ -223,7 +242,7 @@ public class ShopAndLibraryTests
 		}
 	}
 
-	/// <summary>Item and Member payloads reach the platform call with their wire keys.</summary>
+	/// <summary>Item and Member payloads reach the platform call with their wire keys, numbers with a decimal point in any locale and strings escaped.</summary>
 	[Fact]
 	public void TrackerPayloadsCarryItemAndMemberKeys()
 	{
@@ -234,12 +253,21 @@ public class ShopAndLibraryTests
 			};
 			tracker.BoughtItems("order-1", 200, 0, 0, 0, items);
 			tracker.RegisteredMember(new Member.Builder().SetSex(Member.Sex.Female).SetGeneration(Member.Generation.Twenties).SetAccountId("player-1").Build());
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try {
+				tracker.BoughtItems("order-2", 4.5, 0, 0, 0, new List<Item> { new Item.Builder().SetName("12\" \\ Ball").Build() });
+			} finally {
+				CultureInfo.CurrentCulture = culture;
+			}
 			Assert.Contains("Tracker.boughtItems(\"{\"eo\": \"order-1\",\"ez\": 200,", world.Output);
 			Assert.Contains("\"items\": [{\"ec1\": \"\",", world.Output);
 			Assert.Contains("\"en\": \"Ball\",", world.Output);
 			Assert.Contains("\"ei\": \"ball_01\",", world.Output);
 			Assert.Contains("\"eq\": 2,\"eup\": 100}]}\")", world.Output);
 			Assert.Contains("Tracker.registeredMember(\"{\"sx\": 2,\"gn\": 20,\"oc\": \"\",\"pf\": \"\",\"ac\": \"player-1\"}\")", world.Output);
+			Assert.Contains("\"ez\": 4.5,\"ed\": 0,", world.Output);
+			Assert.Contains("\"en\": \"12\\\" \\\\ Ball\",", world.Output);
 		}
 	}
 

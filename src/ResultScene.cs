@@ -12,7 +12,7 @@ public class ResultScene : MonoBehaviour
     [SerializeField]
     GameObject m_MissedRoot;
 
-	GameObject m_Canvas;
+	GameObject m_CanvasMain;
     GameObject m_CanvasBase;
 
     GameObject m_Buttons_NotShopRoot;
@@ -190,7 +190,7 @@ public class ResultScene : MonoBehaviour
 
     internal GameObject GetUserGemRoot(GameObject root)
     {
-        return (GameObject)root.transform.Find("UserGemRoot").gameObject;
+        return root.transform.Find("UserGemRoot").gameObject;
     }
 
     /// <summary>
@@ -344,10 +344,10 @@ public class ResultScene : MonoBehaviour
             // event
             string event_key = "AdsToGem";
             var event_value = new Dictionary<string, object>();
-            event_value.Add("Result", 15);
+            event_value.Add("Result", UserData.Result_AdsToGemCount);
             ElnebexAnalytics.CustomEvent(event_key, event_value);
 
-            SingletonMono<UserData>.I().AddUserGem(15);
+            SingletonMono<UserData>.I().AddUserGem(UserData.Result_AdsToGemCount);
             SingletonMono<UserData>.I().Save();
 
             if(m_MissedRoot.activeSelf)
@@ -424,7 +424,7 @@ public class ResultScene : MonoBehaviour
         }
 
         m_CanvasBase = GameObject.Find("ResultScene/Canvas");
-		m_Canvas = GameObject.Find("ResultScene/CanvasMain");
+		m_CanvasMain = GameObject.Find("ResultScene/CanvasMain");
 
         var shadow_objs = GameObject.FindGameObjectsWithTag("Shadow");
         foreach(var shadow in shadow_objs)
@@ -493,8 +493,8 @@ public class ResultScene : MonoBehaviour
                     SetGemButtonActive(m_MissedRoot, "info_bars_root/ads_to_gem_root", false);
 
                     NumImgCtrl num_img_ctrl = m_MissedRoot.transform.FindChild("info_bars_root/free_gem_root/button").GetComponent<NumImgCtrl>();
-                    num_img_ctrl.Set(15, false);
-                    FreeGemNum = 15;
+                    num_img_ctrl.Set(UserData.Result_HasNoAdsGemCount, false);
+                    FreeGemNum = UserData.Result_HasNoAdsGemCount;
                     m_IsDisplayNoAdsFreeGem = true;
                 }
                 else
@@ -512,9 +512,9 @@ public class ResultScene : MonoBehaviour
             // After 3 or more misses in a row, Skip replaces OK. On stage index 119 and above, OK
             // stays and Skip is hidden. For example, stage_idx 118 gives 119 < 120, so Skip is
             // shown.
-            if(UserData.savedata.continuous_miss >= 3)
+            if(UserData.savedata.continuous_miss >= UserData.Skip_ContinuousMiss)
             {
-                if(stage_idx + 1 < 120)
+                if(stage_idx + 1 < STAGE.NUM)
                 {
                     m_Buttons_Ctrl.transform.Find("OkButton").gameObject.SetActive(false);
                 }
@@ -575,7 +575,7 @@ public class ResultScene : MonoBehaviour
                 if(is_1st_nice)
                 {
                     ++info_display_count;
-                    SingletonMono<UserData>.I().AddUserGem(5);
+                    SingletonMono<UserData>.I().AddUserGem(UserData.Stage_NiceClearGemCount);
                 }
                 else
                 {
@@ -619,8 +619,8 @@ public class ResultScene : MonoBehaviour
                     SetGemButtonActive(m_ClearedRoot, "info_bars_root/ads_to_gem_root", false);
 
                     NumImgCtrl num_img_ctrl = m_ClearedRoot.transform.FindChild("info_bars_root/free_gem_root/button").GetComponent<NumImgCtrl>();
-                    num_img_ctrl.Set(15, false);
-                    FreeGemNum = 15;
+                    num_img_ctrl.Set(UserData.Result_HasNoAdsGemCount, false);
+                    FreeGemNum = UserData.Result_HasNoAdsGemCount;
                     m_IsDisplayNoAdsFreeGem = true;
                 }
                 else
@@ -654,17 +654,17 @@ public class ResultScene : MonoBehaviour
             // This projects the total after the gems still on offer are taken. The shop button
             // then appears if an avatar will become affordable. For example, 20 owned, plus 5
             // free, plus 15 from video gives 40.
-            int before_gem_num = (int)SingletonMono<UserData>.I().GetUserGemCount();
-            before_gem_num += FreeGemNum;
+            int projected_gem_num = (int)SingletonMono<UserData>.I().GetUserGemCount();
+            projected_gem_num += FreeGemNum;
             if(is_display_free_gem_from_ads)
             {
-                before_gem_num += 15;
+                projected_gem_num += UserData.Result_AdsToGemCount;
             }
 
             m_Buttons_HasShopRoot = GameObject.Find("has_shop");
             m_Buttons_NotShopRoot = GameObject.Find("not_shop");
 
-            if(SingletonMono<UserData>.I().ExistsBuyableAvatar(before_gem_num))
+            if(SingletonMono<UserData>.I().ExistsBuyableAvatar(projected_gem_num))
             {
                 m_Buttons_NotShopRoot.SetActive(false);
                 m_Buttons_Ctrl = m_Buttons_HasShopRoot;
@@ -697,7 +697,7 @@ public class ResultScene : MonoBehaviour
 		if(SingletonMono<UserData>.I().CheckNoAds() == false && m_AdsTiming != AdsTiming.None)
 		{
 			m_CanvasBase.SetActive(false);
-			m_Canvas.SetActive(false);
+			m_CanvasMain.SetActive(false);
 			m_State.Set(State.Ads);
 		}
 		else
@@ -781,7 +781,7 @@ public class ResultScene : MonoBehaviour
                     if(is_finished)
                     {
                         m_CanvasBase.SetActive(true);
-                        m_Canvas.SetActive(true);
+                        m_CanvasMain.SetActive(true);
                         if(m_ClearedRoot.activeSelf == true)
                         {
                             if(SingletonMono<UserData>.I().stage.nice)

@@ -63,7 +63,7 @@ public class ShopScene : MonoBehaviour
 	{
 		if (success)
 		{
-			SingletonMono<UserData>.I().AddUserGem(15);
+			SingletonMono<UserData>.I().AddUserGem(UserData.Shop_AdsToGemCount);
 			SingletonMono<UserData>.I().UpdateShopAdsToGemAuthCount();
 			SingletonMono<UserData>.I().Save();
 
@@ -107,7 +107,7 @@ public class ShopScene : MonoBehaviour
         // below without playing a sound.
         m_PrevIndex = m_ScrollView.hIndex;
 
-		var itemGameObject = Resources.Load<GameObject>("PlayerShop/shopitem");
+		var itemPrefab = Resources.Load<GameObject>("PlayerShop/shopitem");
 		// Entries start at x 128 and sit 160 apart.
 		Vector2 contentPos = new Vector2( 128.0f, 0.0f);
 
@@ -117,7 +117,7 @@ public class ShopScene : MonoBehaviour
 			{
 				continue;
 			}
-			var itemObject = GameObject.Instantiate(itemGameObject);
+			var itemObject = GameObject.Instantiate(itemPrefab);
 			itemObject.transform.SafeSetParent( m_ContentObject);
 			itemObject.GetComponent<ShopItem>().id = item.Key;
 
@@ -140,8 +140,7 @@ public class ShopScene : MonoBehaviour
 			else
 			{
 				var lockObject = itemScalerObject.transform.Find("lock").gameObject;
-				var spriteObject = m_LockIcon[item.Value.price];
-				lockObject.GetComponent<Image>().sprite = spriteObject;
+				lockObject.GetComponent<Image>().sprite = m_LockIcon[item.Value.price];
 			}
 			if (SingletonMono<UserData>.I().avatarId != item.Key)
 			{
@@ -321,9 +320,7 @@ public class ShopScene : MonoBehaviour
 	void UpdatePriceUI( int item_id)
 	{
 		bool unlockState = UserData.savedata.avatar_unlocked[ item_id];
-		bool interactable = false;
-        interactable = true;
-        SetItemInteractable(item_id, interactable);
+        SetItemInteractable(item_id, true);
 	}
 
 	void SetItemInteractable( int item_id, bool enable)
@@ -373,29 +370,29 @@ public class ShopScene : MonoBehaviour
 	/// </summary>
 	public void ShowStoreJumpDialog( int avatar_id, string url, bool unlock = false)
 	{
-        string scription = "Will you check this App?";
+        string description = "Will you check this App?";
         string ok = "Yes!";
         string cancel = "No";
         switch (Application.systemLanguage)
         {
             case SystemLanguage.Japanese:	// 日本語
-                scription = "【勇者いただきデリーシャス】好評配信中です！ストアで見てみませんか？";
+                description = "【勇者いただきデリーシャス】好評配信中です！ストアで見てみませんか？";
                 ok = "見にいく！";
                 cancel = "いかない";
                 break;
 			case SystemLanguage.Spanish:	// スペイン語
-				scription = "Va a comprobar esta aplicación?";
+				description = "Va a comprobar esta aplicación?";
 				ok = "¡Adelante!";
 				cancel = "No";
 				break;
 			case SystemLanguage.French:	// フランス語
-				scription = "Voulez -vous vérifier cette appli?";
+				description = "Voulez -vous vérifier cette appli?";
 				ok = "Oui";
 				cancel = "Non";
 				break;
 		}
 		PlatformDialog.SetButtonLabel(ok, cancel);
-		PlatformDialog.Show(scription, PlatformDialog.Type.OKCancel, () =>
+		PlatformDialog.Show(description, PlatformDialog.Type.OKCancel, () =>
 		{
 			// OpenURL sends the app to the background, so the sound waits for resume.
 			se_request = true;
@@ -442,9 +439,9 @@ public class ShopScene : MonoBehaviour
 		}
 		UISupport.SetCanvasRaycasterEnable(false);
 
-		GameObject scalerObject;
+		GameObject itemObject;
 
-		if (!m_ItemList.TryGetValue(item_id, out scalerObject))
+		if (!m_ItemList.TryGetValue(item_id, out itemObject))
 		{
 			return;
 		}
@@ -497,8 +494,7 @@ public class ShopScene : MonoBehaviour
                     // Unlocking happens in the dialog's OK callback, so success stays false here.
                     if (Application.internetReachability != NetworkReachability.NotReachable)
                     {
-                        var platform = Application.platform;
-                        switch (platform)
+                        switch (Application.platform)
                         {
                             case RuntimePlatform.IPhonePlayer:
                             {
@@ -522,7 +518,7 @@ public class ShopScene : MonoBehaviour
                     if (UserData.I().GetUserGemCount() >= (int)price)
                     {
                         success = true;
-                        SingletonMono<UserData>.I().ConsumeUserGem((uint)(int)price);
+                        SingletonMono<UserData>.I().ConsumeUserGem((uint)price);
                         UpdateUserGemUI(false);
                     
 						Sound.player.Play("soundeffectlab__decision24");
@@ -567,8 +563,7 @@ public class ShopScene : MonoBehaviour
                 AvatarInfo.ItemData item = AvatarInfo.Get( bought_item_id);
                 if ( item.price==AvatarInfo.Price.storeJump)
                 { // 購入
-                    var platform = Application.platform;
-                    switch (platform)
+                    switch (Application.platform)
                     {
                         case RuntimePlatform.IPhonePlayer:
                         {
@@ -605,8 +600,7 @@ public class ShopScene : MonoBehaviour
                     AvatarInfo.ItemData item = AvatarInfo.Get(bought_item_id);
                     if (item.price == AvatarInfo.Price.storeJump)
                     {   // 購入
-                        var platform = Application.platform;
-                        switch (platform)
+                        switch (Application.platform)
                         {
                             case RuntimePlatform.IPhonePlayer:
                                 {

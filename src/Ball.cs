@@ -307,11 +307,11 @@ public class Ball : MonoBehaviour
     public float JumpableDegree = 80f;
 
 
-    bool CheckHitDirDegree4Jump( Vector3 coll_trans, float jumpable_degree_overlap )
+    bool CheckHitDirDegree4Jump( Vector3 contact_point, float jumpable_degree )
     {
         // The field is overwritten with each part's degree, so the public value reflects the last
         // check made.
-        JumpableDegree = jumpable_degree_overlap;
+        JumpableDegree = jumpable_degree;
 
         // The window is centered on -90 degrees, straight below the ball. For example, 80 gives
         // -170 to -10, so a contact point below the ball within 80 degrees of vertical allows a
@@ -319,7 +319,7 @@ public class Ball : MonoBehaviour
         float   min = -90 - JumpableDegree;
         float   max = -90 + JumpableDegree;
 
-        Vector3 ball_to_coll = coll_trans - this.transform.position;
+        Vector3 ball_to_coll = contact_point - this.transform.position;
         ball_to_coll.z = 0;
 
         // Atan2 returns values in the range -180 to 180. A window with JumpableDegree above 90
@@ -568,32 +568,32 @@ public class Ball : MonoBehaviour
         var col = GetComponent<CircleCollider2D>();
         var radius = col.radius;
         var pos = rb.transform.position;
-        var a = pos;
-        a.x -= radius;
-        var b = pos;
-        b.x += radius;
+        var left_edge = pos;
+        left_edge.x -= radius;
+        var right_edge = pos;
+        right_edge.x += radius;
 
         var scrPos = Camera.main.WorldToScreenPoint(pos);
-        var a_scrPos = Camera.main.WorldToScreenPoint(a);
-        var b_scrPos = Camera.main.WorldToScreenPoint(b);
+        var left_scrPos = Camera.main.WorldToScreenPoint(left_edge);
+        var right_scrPos = Camera.main.WorldToScreenPoint(right_edge);
 
         // The walls are the screen edges, 0 and Screen.width, in WorldToScreenPoint's units.
-        var lweight = 0.0f;
-        var rweight = (float)Screen.width;
+        var left_wall_x = 0.0f;
+        var right_wall_x = (float)Screen.width;
         // Screen pixels per world unit across the ball, so that a pixel overlap moves the ball by
         // the matching world distance.
-        var pixelsPerUnit = (b_scrPos.x - a_scrPos.x) / (b.x - a.x);
+        var pixelsPerUnit = (right_scrPos.x - left_scrPos.x) / (right_edge.x - left_edge.x);
         
-        if ( a_scrPos.x < lweight)
+        if ( left_scrPos.x < left_wall_x)
         {
-            var offset = (lweight - a_scrPos.x) / pixelsPerUnit;
+            var offset = (left_wall_x - left_scrPos.x) / pixelsPerUnit;
             pos.x += offset;
             rb.transform.position = pos;
             return true;
         }
-        if ( b_scrPos.x > rweight )
+        if ( right_scrPos.x > right_wall_x )
         {
-            var offset = (rweight - b_scrPos.x) / pixelsPerUnit;
+            var offset = (right_wall_x - right_scrPos.x) / pixelsPerUnit;
             pos.x += offset;
             rb.transform.position = pos;
             return true;

@@ -33,8 +33,7 @@ public class JumpButton : MonoBehaviour
     {
         get
         {
-            bool bRet = m_BallCtrl.isJumpEnable;
-            return bRet;
+            return m_BallCtrl.isJumpEnable;
         }
     }
 

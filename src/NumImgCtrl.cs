@@ -22,8 +22,8 @@ public class NumImgCtrl : MonoBehaviour
                 int num = -1;
                 // Only the last character of a sprite name picks its digit; names not ending in
                 // 0-9 are skipped, and two sprites ending in the same digit make Add throw.
-                string name = s.name[s.name.Length-1].ToString();
-                if(int.TryParse(name, out num))
+                string lastChar = s.name[s.name.Length-1].ToString();
+                if(int.TryParse(lastChar, out num))
                 {
                     sprites.Add(num, s);
                 }
@@ -148,7 +148,7 @@ public class NumImgCtrl : MonoBehaviour
         {
             number = max_number - 1;
         }
-        List<int> temp_list = new List<int>(); // é¿ç€Ç…ñàâÒçÏÇ¡ÇƒÇÈÇÃÇ©Ç»ÅB
+        List<int> digits = new List<int>(); // é¿ç€Ç…ñàâÒçÏÇ¡ÇƒÇÈÇÃÇ©Ç»ÅB
         int keta = 1;
         while (number > 0)
         {
@@ -156,23 +156,23 @@ public class NumImgCtrl : MonoBehaviour
             number /= 10;
 
             // Digits are stored least significant first, so m_NumObjects[0] is the ones place.
-            temp_list.Add(num);
+            digits.Add(num);
             keta++;
         }
 
-        if (temp_list.Count == 0)
+        if (digits.Count == 0)
         {
-            temp_list.Add(0);
+            digits.Add(0);
         }
         // Unused higher places get -1 and are hidden, so no leading zeros show.
-        while (temp_list.Count < m_NumObjects.Count)
+        while (digits.Count < m_NumObjects.Count)
         {
-            temp_list.Add(-1);
+            digits.Add(-1);
         }
 
         for (int i = 0; i < m_NumObjects.Count; ++i)
         {
-            int index = temp_list[i];
+            int index = digits[i];
 
             // Index 0 always shows, so a value of 0 displays a single "0".
             if (index >= 0 || i==0)

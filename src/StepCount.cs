@@ -44,10 +44,8 @@ public class StepCount : MonoBehaviour {
 		m_CurrentStep.GetComponent<NumImgCtrl>().Set(0);
 	}
 	void Update () {
-		int step = 0;
 		if(CheckChanged()){
-			step = SingletonMono<UserData>.I().stage.step;
-			m_CurrentStep.GetComponent<NumImgCtrl>().Set(step);
+			m_CurrentStep.GetComponent<NumImgCtrl>().Set(SingletonMono<UserData>.I().stage.step);
 			SetCurrentStepColor();
 		}
 		// The previous values are recorded every frame, after the check, so each change triggers

@@ -329,8 +329,7 @@ public class TitleScene : MonoBehaviour
 			// this waits for it to close.
 			if(m_MetroAds.isHidden){
 				if(SingletonMono<UserData>.I().newVersionFlag){
-					List<string> msgList = TextData.Versionup2_Explain;
-					showVersionUpDialog(msgList);
+					showVersionUpDialog(TextData.Versionup2_Explain);
 					m_State.Step = (int)Step.Setup_NewVersionNotice;
 				}else{
 					m_State.Step = -1; 

@@ -9,7 +9,7 @@ public class AutoScreenShot : MonoBehaviour
 	/// Static, so the stage number survives the scene loads this tool triggers and it resumes from
 	/// where it left off.
 	/// </summary>
-	public static int crStageNo = (int)STAGE.TUTORIAL1;	//100
+	public static int crStageNo = STAGE.TUTORIAL1;	//100
 	
 	State state;
 	Scene modeScene;

@@ -115,7 +115,7 @@ public class AutoShadowSprite : MonoBehaviour
 		my_shadow_object	= shadow_object;
 		my_shadow_object.tag= "Shadow";
 		MeshFilter	shadow_filter	= shadow_object.AddComponent<MeshFilter>();
-		MeshRenderer	shadow_renderer	= (MeshRenderer)shadow_object.AddComponent<MeshRenderer>();
+		MeshRenderer	shadow_renderer	= shadow_object.AddComponent<MeshRenderer>();
 		shadow_renderer.sharedMaterial = shadowMat;
 		shadowMesh				= new Mesh();
 		shadow_filter.mesh		= shadowMesh;
@@ -166,9 +166,9 @@ public class AutoShadowSprite : MonoBehaviour
 	{
 		// Down vector turned by the light angle and scaled by distance: a 34 degree turn of (0,-1)
 		// times 1300 gives roughly (727,-1078).
-		Vector3		g		= new Vector3( 0.0f, -1, 0.0f );
+		Vector3		down		= new Vector3( 0.0f, -1, 0.0f );
 		rayRot				= Quaternion.AngleAxis( LightDegree + gyroLightDegree, Vector3.forward );
-		EndPointOffset		= g;
+		EndPointOffset		= down;
 		EndPointOffset		= rayRot * EndPointOffset;
 		EndPointOffset		*= ShadowDistance;
 
@@ -182,18 +182,18 @@ public class AutoShadowSprite : MonoBehaviour
 					maxKey	= new Vector2( -99999,-99999 ),
 					max		= new Vector2( -99999,-99999 );
 	
-		PolygonCollider2D	capsule	= GetComponent<PolygonCollider2D>();
+		PolygonCollider2D	polygon	= GetComponent<PolygonCollider2D>();
 		
 		// Points are rotated into light space and the extremes across the ray taken; these are the
 		// two silhouette points the shadow is cast from. Ties are broken toward the larger rotated
 		// y.
-		for( int idx = 0; idx < capsule.points.Length; ++idx )
+		for( int idx = 0; idx < polygon.points.Length; ++idx )
 		{
-			Vector2	p		= (Vector2)( capsule.transform.TransformPoint( capsule.points[ idx ] ) );
+			Vector2	p		= (Vector2)( polygon.transform.TransformPoint( polygon.points[ idx ] ) );
 			// The collider offset is added after the world transform, so it is applied unscaled
 			// and unrotated.
-			p.x	+= capsule.offset.x;
-			p.y	+= capsule.offset.y;
+			p.x	+= polygon.offset.x;
+			p.y	+= polygon.offset.y;
 			
 			Vector2	rp		= rayRotInv * p;
 			if( minKey.x > rp.x )
@@ -228,8 +228,7 @@ public class AutoShadowSprite : MonoBehaviour
 		Vector3	vertMin			= new Vector3( min.x, min.y, PosZ );
 		Vector3	vertMax			= new Vector3( max.x, max.y, PosZ );
 		
-		Vector3		begin		= vertMin;
-		Vector3		end			= begin + EndPointOffset;
+		Vector3		end			= vertMin + EndPointOffset;
 		Vector3		endMax		= vertMax + EndPointOffset;
 		
 		end.z			= PosZ;

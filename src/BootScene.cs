@@ -40,7 +40,7 @@ public class BootScene : MonoBehaviour
 						if( UserData.savedata.app_version != m_Version )
 						{
 							UserData.savedata.app_version	= m_Version;
-							UserData.savedata.last_stage	= (int)STAGE.TUTORIAL1;		//プレイリストの変化に合わせて、TUTORIALのステージを変更をしてね。
+							UserData.savedata.last_stage	= STAGE.TUTORIAL1;		//プレイリストの変化に合わせて、TUTORIALのステージを変更をしてね。
 							UserData.savedata.reviewed	 	= false;
 							SingletonMono<UserData>.I().Save();
 							

@@ -69,12 +69,12 @@ public class StageSelect : MonoBehaviour {
 		// A negative value means no stage has been selected yet, so the view starts at stage 0.
 		int lastStageNo = SingletonMono<UserData>.I().GetLastSelectedStageIdx();
 		if(lastStageNo < 0) { lastStageNo = 0; }
-		StageIcon label = FindStageIcon(lastStageNo);
-		float labelPosY = label.transform.position.y;
+		StageIcon icon = FindStageIcon(lastStageNo);
+		float iconPosY = icon.transform.position.y;
 
 		// Converts the icon's world y into a normalized scroll value; 900 is subtracted as the
 		// visible height, and 1 - value is used because 1 is the top.
-		float value = -labelPosY / (ScrollContent.sizeDelta.y - baseHeight);
+		float value = -iconPosY / (ScrollContent.sizeDelta.y - baseHeight);
 		float v = 1.0f - value;
 
 		v = ExtendFloat.Clamp(v, 0.0f, 1.0f);
@@ -82,10 +82,10 @@ public class StageSelect : MonoBehaviour {
 
 		//------------------------------
 		//ページ最下部まできたかどうか調べるときのマージン
-		int maxIconNum = 24;
+		int iconLineNum = 24;
 		// 1.5 rows' worth of a 24-row scroll: the "more" image comes back once the view is above
 		// the bottom by that much.
-		float unit = 1.0f / maxIconNum;
+		float unit = 1.0f / iconLineNum;
 		m_VScrollMergin = unit + unit * 0.5f;
 
 
@@ -212,8 +212,8 @@ public class StageSelect : MonoBehaviour {
 
 	public StageIcon FindStageIcon(int index) {
 		// Indices repeat every 120, so stage 120 maps to the same icon as stage 0.
-		while(index >= 120)
-			index -= 120;
+		while(index >= UserData.STAGE_PAGE_ICON_NUM)
+			index -= UserData.STAGE_PAGE_ICON_NUM;
 
 
 		// Icons are found by name: line "IconLineN" and child "M", both one-based, e.g. index 7
@@ -245,12 +245,10 @@ public class StageSelect : MonoBehaviour {
 		// re-enabled here.
 		UISupport.SetCanvasRaycasterEnable(false);
 
-		var dat = UserData.savedata;
 		m_PushedStageIndex = stage;
-		UserData.StageData data = dat.stageData[stage];
-		var cleared = data.cleared;
+		UserData.StageData data = UserData.savedata.stageData[stage];
 		// The analytics event is sent only when replaying a stage that is already cleared.
-		if(cleared == true) {
+		if(data.cleared == true) {
 			string strEventName = "Stage";
 			Dictionary<string, object> eventParam = new Dictionary<string, object>();
 			eventParam.Add("Revisit", stage);

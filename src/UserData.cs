@@ -222,9 +222,8 @@ public class UserData : SingletonMono<UserData>
 
 	public void SetStageCleared(int stageIdx, bool nice)
 	{
-		bool isCleared = true;
 		// OR keeps an earlier clear or nice from being lost on a worse replay.
-		m_SaveData.stageData[stageIdx].cleared |= isCleared;
+		m_SaveData.stageData[stageIdx].cleared = true;
 		m_SaveData.stageData[stageIdx].nice |= nice;
 		// The last stage has no successor to unlock.
 		if(stageIdx +1 < m_SaveData.stageData.Count) {
@@ -421,7 +420,7 @@ public class UserData : SingletonMono<UserData>
 	{
 		m_SaveData.stageData[0].unlocked = true;	// 最初のステージがアンロックされていなかったらおかしい
 		m_SaveData.stageData[10].unlocked = true;
-		m_SaveData.stageData[100].unlocked = true;
+		m_SaveData.stageData[STAGE.TUTORIAL1].unlocked = true;
 	}
 
 	public void ResetSaveData()
@@ -472,7 +471,7 @@ public class UserData : SingletonMono<UserData>
 
 		UpdateData_DayByDay();
 	
-		m_SaveData.stageData[100].unlocked = true;
+		m_SaveData.stageData[STAGE.TUTORIAL1].unlocked = true;
 	}
 	private void Update()
 	{
